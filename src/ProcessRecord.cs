@@ -1,0 +1,361 @@
+using System;
+using System.Diagnostics;
+
+/// <summary>
+/// Record with a New/Saved phase: AdvancePhase inserts a New record and updates a Saved one.
+/// </summary>
+public class ProcessRecord
+{
+    public enum PageStatus
+    {
+        None = 0,
+        Pending = 1,
+        Active = 2,
+        Closed = 3
+    }
+
+    public enum PageKind
+    {
+        Standard = 0,
+        Special = 1
+    }
+
+    public enum RecordPhase
+    {
+        New = 0,
+        Saved = 1
+    }
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private int recordId;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private int pageCode;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private DateTime createdOn;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private int categoryCode;
+
+    public RecordItem Category;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private PageStatus status;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private DateTime modifiedOn;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private float weight;
+
+    [DebuggerBrowsable(DebuggerBrowsableState.Never)]
+    private int priority;
+
+    public Registration Processor;
+    public RecordPhase Phase = RecordPhase.New;
+
+    /// <summary>
+    /// Defaults for a record not yet stored: -1 for ids, both dates set to now, status Pending and
+    /// phase New.
+    /// </summary>
+    public ProcessRecord()
+    {
+        SetRecordId(-1);
+        SetPageCode(-1);
+        SetCreatedOn(DateTime.Now);
+        SetCategoryCode(-1);
+        SetStatus(PageStatus.Pending);
+        SetModifiedOn(DateTime.Now);
+        SetWeight(0f);
+        SetPriority(-1);
+        Phase = RecordPhase.New;
+    }
+
+    /// <summary>
+    /// Used only when loading from the database, so the phase is Saved and the linked objects are
+    /// loaded here.
+    /// </summary>
+    private ProcessRecord(int recordId, int pageCode, DateTime createdOn, int categoryCode, PageStatus status, DateTime modifiedOn, float weight,
+        int priority)
+    {
+        SetRecordId(recordId);
+        SetPageCode(pageCode);
+        SetCreatedOn(createdOn);
+        SetCategoryCode(categoryCode);
+        // Loaded once at construction; later SetCategoryCode or SetPriority calls do not reload
+        // Category or Processor.
+        Category = RecordItem.TryLoad(categoryCode);
+        SetStatus(status);
+        SetModifiedOn(modifiedOn);
+        SetWeight(weight);
+        SetPriority(priority);
+        // Processor is looked up by the priority value.
+        Processor = Registration.LoadByNumber(priority);
+        Phase = RecordPhase.Saved;
+    }
+
+    public void SetRecordId(int value)
+    {
+        recordId = value;
+    }
+
+    public int GetRecordId()
+    {
+        return recordId;
+    }
+
+    public void SetPageCode(int value)
+    {
+        pageCode = value;
+    }
+
+    public int GetPageCode()
+    {
+        return pageCode;
+    }
+
+    public string GetPageCodeText()
+    {
+        var result = Formatter.jw(GetPageCode()).ka();
+
+        return result;
+    }
+
+    public void SetCreatedOn(DateTime value)
+    {
+        createdOn = value;
+    }
+
+    public DateTime GetCreatedOn()
+    {
+        return createdOn;
+    }
+
+    public void SetCategoryCode(int value)
+    {
+        categoryCode = value;
+    }
+
+    public int GetCategoryCode()
+    {
+        return categoryCode;
+    }
+
+    public void SetStatus(PageStatus value)
+    {
+        status = value;
+    }
+
+    public PageStatus GetStatus()
+    {
+        return status;
+    }
+
+    public string GetStatusText()
+    {
+        string result;
+
+        switch (GetStatus())
+        {
+            case PageStatus.Pending:
+                result = ResourceStrings.lz(1103522259);
+                break;
+            case PageStatus.Active:
+                result = ResourceStrings.lz(1103522265);
+                break;
+            case PageStatus.Closed:
+                result = ResourceStrings.lz(1103522249);
+                break;
+            default:
+                result = ResourceStrings.lz(1103522297);
+                break;
+        }
+
+        return result;
+    }
+
+    public void SetModifiedOn(DateTime value)
+    {
+        modifiedOn = value;
+    }
+
+    public DateTime GetModifiedOn()
+    {
+        return modifiedOn;
+    }
+
+    public void SetWeight(float value)
+    {
+        weight = value;
+    }
+
+    public float GetWeight()
+    {
+        return weight;
+    }
+
+    public void SetPriority(int value)
+    {
+        priority = value;
+    }
+
+    public int GetPriority()
+    {
+        return priority;
+    }
+
+    private bool Insert()
+    {
+        // The repository returns -1 on failure, which replaces any earlier id.
+        SetRecordId(RecordRepository2.InsertRecord(GetPageCode(), GetCreatedOn(), GetCategoryCode(), (byte)GetStatus(), GetModifiedOn(), GetWeight(), GetPriority()));
+
+        var success = GetRecordId() != -1;
+
+        return success;
+    }
+
+    private bool Update()
+    {
+        // Status goes to the database as a byte, so PageStatus values must stay within 0..255.
+        var success = RecordRepository2.UpdateRecord(GetRecordId(), GetPageCode(), GetCreatedOn(), GetCategoryCode(), (byte)GetStatus(), GetModifiedOn(), GetWeight(), GetPriority());
+
+        return success;
+    }
+
+    /// <summary>
+    /// Returns null when no row is read; the local defaults only matter if the read fills some
+    /// values.
+    /// </summary>
+    public static ProcessRecord LoadRecord(int recordId)
+    {
+        ProcessRecord result;
+
+        var pageCode = -1;
+        var createdOn = DateTime.Now;
+        var categoryCode = -1;
+        byte status = 1;
+        var modifiedOn = DateTime.Now;
+        var weight = 0f;
+        var priority = -1;
+
+        var success = RecordRepository2.ReadRecord(recordId, ref pageCode, ref createdOn, ref categoryCode, ref status, ref modifiedOn,
+            ref weight, ref priority);
+
+        if (success)
+        {
+            // The stored byte is cast to PageStatus without range checks; unknown values show the
+            // default text in GetStatusText.
+            result = new ProcessRecord(recordId, pageCode, createdOn, categoryCode, (PageStatus)status, modifiedOn, weight, priority);
+        }
+        else
+        {
+            result = null;
+        }
+
+        return result;
+    }
+
+    public bool CheckRuleTwo()
+    {
+        var result = RecordRepository2.InsertTimestamped(GetRecordId(), (short)2);
+
+        return result;
+    }
+
+    public bool CheckRuleThree()
+    {
+        var result = RecordRepository2.InsertTimestamped(GetRecordId(), (short)3);
+
+        return result;
+    }
+
+    /// <summary>
+    /// On a failed insert the phase stays New, so a later call retries the insert rather than
+    /// updating.
+    /// </summary>
+    public bool AdvancePhase()
+    {
+        bool result;
+
+        switch (Phase)
+        {
+            case RecordPhase.New:
+
+                var success = Insert();
+
+                if (success)
+                {
+                    Phase = RecordPhase.Saved;
+                    result = true;
+                }
+                else
+                {
+                    result = false;
+                }
+
+                break;
+            case RecordPhase.Saved:
+
+                result = Update();
+                break;
+            default:
+                result = false;
+                break;
+        }
+
+        return result;
+    }
+
+    /// <summary>
+    /// Calls DeleteRecord for this record's id and returns its result.
+    /// </summary>
+    public bool IsValid()
+    {
+        var result = RecordRepository2.DeleteRecord(GetRecordId());
+
+        return result;
+    }
+
+    public static bool IsKnownRecord(int id)
+    {
+        var result = RecordRepository2.RecordExists(id);
+
+        return result;
+    }
+
+    public static bool CheckCombination(int pageCode, int code)
+    {
+        var result = RecordRepository2.PairExists(pageCode, code);
+
+        return result;
+    }
+
+    public bool MatchesCategory(int code)
+    {
+        var result = CheckCombination(GetPageCode(), code);
+
+        return result;
+    }
+
+    public static int ComputeAdjusted(int pageCode, PageKind kind)
+    {
+        var result = RecordRepository2.FindPairId(pageCode, (int)kind);
+
+        return result;
+    }
+
+    public static int ComputeWithOffset(int pageCode, PageKind kind, int offset)
+    {
+        var result = RecordRepository2.LookupId(pageCode, (int)kind, offset);
+
+        return result;
+    }
+
+    public int GetAdjusted(PageKind kind)
+    {
+        var result = ComputeAdjusted(GetPageCode(), kind);
+
+        return result;
+    }
+}
