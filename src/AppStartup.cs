@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Windows.Forms;
 
 static class AppStartup
@@ -9,6 +10,7 @@ static class AppStartup
     [STAThread]
     static void Main()
     {
+        AppConfig.ConnectionString = ConfigurationManager.ConnectionStrings["Program"].ConnectionString;
         Application.EnableVisualStyles();
         Application.SetCompatibleTextRenderingDefault(false);
         Application.Run(new MainForm());

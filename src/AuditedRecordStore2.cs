@@ -15,7 +15,7 @@ public sealed class AuditedRecordStore2
     {
         Boolean bResult = false;
 
-        using (SqlConnection cn = new SqlConnection(AppConfig.sConnectionString))
+        using (SqlConnection cn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cm = new SqlCommand(AppConfig.sSelectPermisionTarraTruckLoad, cn))
             {
@@ -45,18 +45,18 @@ public sealed class AuditedRecordStore2
                 catch (SqlException e)
                 {
                     // Create the source, if it does not already exist.
-                    if (!EventLog.SourceExists(AppConfig.sMessageBoxCaption))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
                         // Creating an event source needs administrative rights; if it fails, that
                         // exception leaves the catch block and the original SQL error is not
                         // shown.
-                        EventLog.CreateEventSource(AppConfig.sMessageBoxCaption, "MyNewLog");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "MyNewLog");
                     }
 
                     // Write an error entry to the event log.    
-                    EventLog.WriteEntry(AppConfig.sMessageBoxCaption, e.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, e.Message, EventLogEntryType.Error);
 
-                    MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.sMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.EventSourceName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
@@ -66,7 +66,7 @@ public sealed class AuditedRecordStore2
     public static System.Data.DataTable GetAllDetails()
     {
         System.Data.DataTable dt = new System.Data.DataTable();
-        using (SqlConnection cn = new SqlConnection(AppConfig.sConnectionString))
+        using (SqlConnection cn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cm = new SqlCommand(AppConfig.sSelectPermisionTarraTruckLoadAll, cn))
             {
@@ -86,17 +86,17 @@ public sealed class AuditedRecordStore2
                 catch (SqlException e)
                 {
                     // Create the source, if it does not already exist.
-                    if (!EventLog.SourceExists(AppConfig.sMessageBoxCaption))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
-                        EventLog.CreateEventSource(AppConfig.sMessageBoxCaption, "MyNewLog");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "MyNewLog");
                     }
 
                     // Write an error entry to the event log.    
-                    EventLog.WriteEntry(AppConfig.sMessageBoxCaption, e.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, e.Message, EventLogEntryType.Error);
 
                     // Like the other methods, an empty table with no columns comes back on error
                     // or when no rows match.
-                    MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.sMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.EventSourceName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
@@ -110,7 +110,7 @@ public sealed class AuditedRecordStore2
         // Int32.
         int iResult = -1;
 
-        using (SqlConnection cn = new SqlConnection(AppConfig.sConnectionString))
+        using (SqlConnection cn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cm = new SqlCommand(AppConfig.sfnInsertTruckInQueue, cn))
             {
@@ -131,15 +131,15 @@ public sealed class AuditedRecordStore2
                 catch (SqlException e)
                 {
                     // Create the source, if it does not already exist.
-                    if (!EventLog.SourceExists(AppConfig.sMessageBoxCaption))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
-                        EventLog.CreateEventSource(AppConfig.sMessageBoxCaption, "MyNewLog");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "MyNewLog");
                     }
 
                     // Write an error entry to the event log.    
-                    EventLog.WriteEntry(AppConfig.sMessageBoxCaption, e.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, e.Message, EventLogEntryType.Error);
 
-                    MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.sMessageBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.EventSourceName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
             }
         }
@@ -152,7 +152,7 @@ public sealed class AuditedRecordStore2
         Boolean bResult = false;
         int iAffectedRows = 0;
 
-        using (SqlConnection cn = new SqlConnection(AppConfig.sConnectionString))
+        using (SqlConnection cn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cm = new SqlCommand(AppConfig.sUpdatePermisionTarraIn, cn))
             {
@@ -170,15 +170,15 @@ public sealed class AuditedRecordStore2
                 catch (Exception e)
                 {
                     // Create the source, if it does not already exist.
-                    if (!EventLog.SourceExists(AppConfig.sMessageBoxCaption))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
-                        EventLog.CreateEventSource(AppConfig.sMessageBoxCaption,"MyNewLog");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName,"MyNewLog");
                     }
 
                     // Write an error entry to the event log.    
-                    EventLog.WriteEntry(AppConfig.sMessageBoxCaption, e.Message , EventLogEntryType.Error );
+                    EventLog.WriteEntry(AppConfig.EventSourceName, e.Message , EventLogEntryType.Error );
                         
-                        MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.sMessageBoxCaption , MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.EventSourceName , MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                     bResult = false;
                 }

@@ -3,6 +3,21 @@ using System.Data;
 // The class for a singular Catalog instance
 public sealed partial class Catalog
 {
+    public enum CategoryKind
+    {
+        Default,
+        General,
+        Basic,
+        Intermediate,
+        Advanced
+    }
+
+    public enum ItemMode
+    {
+        Null,
+        Populated
+    }
+
     private CategoryKind kind;
     private string label;
     private string code;

@@ -117,7 +117,7 @@ public class ProcessRecord
 
     public string GetPageCodeText()
     {
-        var result = Formatter.jw(GetPageCode()).ka();
+        var result = Formatter.ForCode(GetPageCode()).Format();
 
         return result;
     }

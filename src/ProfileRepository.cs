@@ -18,7 +18,7 @@ using System.Data.SqlClient;    // PARA CONSULTAR DATOS EN SQL SERVER
         {
             bool devolver = false;
 
-            using (SqlConnection con = new SqlConnection(AppConfig.Conexion))
+            using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
             using (SqlCommand comando = new SqlCommand(
                        @"SELECT nombreusuario,apellidousuario,sexo,edad,nroplantaspordefecto 
                                   FROM Usuario WHERE identificador =@identificador"
@@ -83,7 +83,7 @@ using System.Data.SqlClient;    // PARA CONSULTAR DATOS EN SQL SERVER
         {
             bool devolver = false;
 
-            using (SqlConnection con = new SqlConnection(AppConfig.Conexion))
+            using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
             using (SqlCommand comando = new SqlCommand(
                        @"SELECT identificador,nombreusuario,apellidousuario,sexo,edad,nroplantaspordefecto 
                                   FROM Usuario WHERE log =@log"
@@ -144,7 +144,7 @@ using System.Data.SqlClient;    // PARA CONSULTAR DATOS EN SQL SERVER
 		public static DataTable LoadAllProfiles(){
 
 			DataTable tabla = new DataTable();
-			using (SqlConnection con = new SqlConnection(AppConfig.Conexion))
+			using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
 			using(SqlCommand comando = new SqlCommand("SELECT * FROM Usuario" ,con)){
 
 				try{
@@ -187,7 +187,7 @@ using System.Data.SqlClient;    // PARA CONSULTAR DATOS EN SQL SERVER
         {
 
             int identificador = -1;
-            SqlConnection con = new SqlConnection(AppConfig.Conexion);
+            SqlConnection con = new SqlConnection(AppConfig.ConnectionString);
 
             SqlCommand comando = new SqlCommand(
                         @"INSERT INTO Usuario (nombreusuario,sexo,edad,nroplantaspordefecto,log) 
@@ -250,7 +250,7 @@ using System.Data.SqlClient;    // PARA CONSULTAR DATOS EN SQL SERVER
             float porcentaje)
         {
 
-            SqlConnection con = new SqlConnection(AppConfig.Conexion);
+            SqlConnection con = new SqlConnection(AppConfig.ConnectionString);
 
             SqlCommand comando = new SqlCommand(
                 @"UPDATE Usuario SET 

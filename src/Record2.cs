@@ -39,7 +39,7 @@ public sealed class Record2
         SetGroup(groupId);
         SetRank(rank);
         this.createdAt = createdAt;
-        Origin = Formatter.ForGroup(groupId);
+        Origin = Formatter.ForCode(groupId);
         State = Record2.EntryState.Saved;
     }
 
@@ -151,7 +151,7 @@ public sealed class Record2
 
     public static DataTable GetListByGroup(int groupId)
     {
-        DataTable table = TableQueries.LoadByGroup(groupId);
+        DataTable table = TableQueries.LoadTable(groupId);
         return table;
     }
 }

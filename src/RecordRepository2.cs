@@ -8,7 +8,7 @@ using System.Windows.Forms;
 
     /// <summary>
     /// Data access for the Scores table. Every method opens its own connection from
-    /// AppConfig.Conexion and closes it before returning. SqlException is caught, logged to the
+    /// AppConfig.ConnectionString and closes it before returning. SqlException is caught, logged to the
     /// event log, shown in a message box, and turned into a false, -1 or empty result, so callers
     /// cannot tell a failure apart from "no row".
     /// </summary>
@@ -27,7 +27,7 @@ using System.Windows.Forms;
 
             bool devolver = false;
 
-            using (SqlConnection con = new SqlConnection(AppConfig.Conexion))
+            using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
             using (SqlCommand comando = new SqlCommand(
                        @"SELECT identificador,fecha,puntaje,nivel,tiempo,
                                 movimientos,nroJuego 
@@ -77,14 +77,14 @@ using System.Windows.Forms;
 
                     // CreateEventSource needs administrative rights. If it or the write fails, the
                     // new exception escapes the catch, so the message box below is never shown.
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.nombreEventos);
+                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
                     if (!existeFuenteEventos)
                     {
-                        EventLog.CreateEventSource(AppConfig.nombreEventos, "NERR  LOG");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
                     }
 
-                    EventLog.WriteEntry(AppConfig.nombreEventos, error.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -113,7 +113,7 @@ using System.Windows.Forms;
 		public static DataTable LoadAllRecords(){
 
 			DataTable tabla = new DataTable();
-			using (SqlConnection con = new SqlConnection(AppConfig.Conexion))
+			using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
 			using(SqlCommand comando = new SqlCommand("SELECT * FROM Scores" ,con)){
 
 				try{
@@ -132,13 +132,13 @@ using System.Windows.Forms;
                 
 				}catch(SqlException error){
 
-					bool existeFuenteEventos = EventLog.SourceExists(AppConfig.nombreEventos);
+					bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
                     if(!existeFuenteEventos){
-                        EventLog.CreateEventSource(AppConfig.nombreEventos,"NERR  LOG");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName,"NERR  LOG");
                     }
 
-                    EventLog.WriteEntry(AppConfig.nombreEventos,error.Message,EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName,error.Message,EventLogEntryType.Error);
 
 
                     MessageBox.Show("ERROR:"+error.Message,"NERR",
@@ -170,7 +170,7 @@ using System.Windows.Forms;
             ){
 
             int identificador = -1;
-            SqlConnection con = new SqlConnection(AppConfig.Conexion);
+            SqlConnection con = new SqlConnection(AppConfig.ConnectionString);
 
             SqlCommand comando = new SqlCommand(
                 @"INSERT INTO Scores (idusuario,fecha,puntaje,nivel,tiempo,movimientos,nrojuego)
@@ -208,14 +208,14 @@ using System.Windows.Forms;
             }
             catch (SqlException error)
             {
-                bool existeFuenteEventos = EventLog.SourceExists(AppConfig.nombreEventos);
+                bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
                 if (!existeFuenteEventos)
                 {
-                    EventLog.CreateEventSource(AppConfig.nombreEventos, "NERR  LOG");
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
                 }
 
-                EventLog.WriteEntry(AppConfig.nombreEventos, error.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
               
 
                 MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -253,7 +253,7 @@ using System.Windows.Forms;
         {
 
             bool correcto = false;
-            SqlConnection con = new SqlConnection(AppConfig.Conexion);
+            SqlConnection con = new SqlConnection(AppConfig.ConnectionString);
 
             SqlCommand comando = new SqlCommand(
                 @"UPDATE Scores SET 
@@ -283,14 +283,14 @@ using System.Windows.Forms;
             }
             catch (SqlException error)
             {
-                bool existeFuenteEventos = EventLog.SourceExists(AppConfig.nombreEventos);
+                bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
                 if (!existeFuenteEventos)
                 {
-                    EventLog.CreateEventSource(AppConfig.nombreEventos, "NERR  LOG");
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
                 }
 
-                EventLog.WriteEntry(AppConfig.nombreEventos, error.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
 
                
 
@@ -322,7 +322,7 @@ using System.Windows.Forms;
         public static bool DeleteRecord(int idUsuario){
 
             int nroFilas = 0;
-            SqlConnection con = new SqlConnection(AppConfig.Conexion);
+            SqlConnection con = new SqlConnection(AppConfig.ConnectionString);
 
             SqlCommand comando = new SqlCommand(
                         @"DELETE FROM Scores WHERE idUsuario = @idUsuario"
@@ -338,14 +338,14 @@ using System.Windows.Forms;
             }
             catch (SqlException error)
             {
-                bool existeFuenteEventos = EventLog.SourceExists(AppConfig.nombreEventos);
+                bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
                 if (!existeFuenteEventos)
                 {
-                    EventLog.CreateEventSource(AppConfig.nombreEventos, "NERR  LOG");
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
                 }
 
-                EventLog.WriteEntry(AppConfig.nombreEventos, error.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
 
 
 
@@ -370,7 +370,7 @@ using System.Windows.Forms;
         {
             bool existe = false;
 
-            using (SqlConnection con = new SqlConnection(AppConfig.Conexion))
+            using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
             using (SqlCommand comando = new SqlCommand(
                         @"SELECT identificador 
                                   FROM Scores WHERE idusuario =@idUsuario"
@@ -391,14 +391,14 @@ using System.Windows.Forms;
                 catch (SqlException error)
                 {
 
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.nombreEventos);
+                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
                     if (!existeFuenteEventos)
                     {
-                        EventLog.CreateEventSource(AppConfig.nombreEventos, "NERR  LOG");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
                     }
 
-                    EventLog.WriteEntry(AppConfig.nombreEventos, error.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -427,7 +427,7 @@ using System.Windows.Forms;
         {
             int identificador_long = -1;
 
-            using (SqlConnection con = new SqlConnection(AppConfig.Conexion))
+            using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
             using (SqlCommand comando = new SqlCommand(
                     @"SELECT identificador 
                         FROM Scores 
@@ -459,14 +459,14 @@ using System.Windows.Forms;
                 }
                 catch (SqlException error)
                 {
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.nombreEventos);
+                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
                     if (!existeFuenteEventos)
                     {
-                        EventLog.CreateEventSource(AppConfig.nombreEventos, "NERR  LOG");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
                     }
 
-                    EventLog.WriteEntry(AppConfig.nombreEventos, error.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -491,7 +491,7 @@ using System.Windows.Forms;
         {
             int identificador_int = -1;
                 
-            using (SqlConnection con = new SqlConnection(AppConfig.Conexion))
+            using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
             using (SqlCommand comando = new SqlCommand(
                     @"SELECT COALESCE(MAX(puntaje),0) AS puntaje
                         FROM Scores 
@@ -523,14 +523,14 @@ using System.Windows.Forms;
                 }
                 catch (SqlException error)
                 {
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.nombreEventos);
+                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
                     if (!existeFuenteEventos)
                     {
-                        EventLog.CreateEventSource(AppConfig.nombreEventos, "NERR  LOG");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
                     }
 
-                    EventLog.WriteEntry(AppConfig.nombreEventos, error.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -557,7 +557,7 @@ using System.Windows.Forms;
         {
             int nroFilas = 0;
 
-            using (SqlConnection con = new SqlConnection(AppConfig.Conexion))
+            using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
             using (SqlCommand comando = new SqlCommand(
                         @"INSERT INTO Scores (idusuario,valor,tiempo)
                                 VALUES (@idUsuario,@valor,@tiempo)"
@@ -577,14 +577,14 @@ using System.Windows.Forms;
                 }
                 catch (SqlException error)
                 {
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.nombreEventos);
+                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
                     if (!existeFuenteEventos)
                     {
-                        EventLog.CreateEventSource(AppConfig.nombreEventos, "NERR  LOG");
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
                     }
 
-                    EventLog.WriteEntry(AppConfig.nombreEventos, error.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",

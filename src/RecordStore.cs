@@ -22,7 +22,7 @@ public sealed class RecordStore
         // keep the caller's values in either case.
         Boolean bResult = false;
 
-        using (SqlConnection cn = new SqlConnection(AppConfig.sConnectionString))
+        using (SqlConnection cn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cm = new SqlCommand(AppConfig.sSelectTruckLoadInfo, cn))
             { cm.Parameters.AddWithValue("@iTruckLoadID", iTruckLoadID);
@@ -68,7 +68,7 @@ public sealed class RecordStore
     public static System.Data.DataTable GetAllRecords()
     {
         System.Data.DataTable dt = new System.Data.DataTable();
-        using (SqlConnection cn = new SqlConnection(AppConfig.sConnectionString))
+        using (SqlConnection cn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cm = new SqlCommand(AppConfig.sSelectTruckLoadInfoAll, cn))
             {
@@ -109,7 +109,7 @@ public sealed class RecordStore
         // not parse as an Int32.
         int iResult = -1;
 
-        using (SqlConnection cn = new SqlConnection(AppConfig.sConnectionString))
+        using (SqlConnection cn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cm = new SqlCommand(AppConfig.sInsertTruckLoadInfo, cn))
             {
@@ -160,7 +160,7 @@ public sealed class RecordStore
         Boolean bResult = false;
         int iAffectedRows = 0;
 
-        using (SqlConnection cn = new SqlConnection(AppConfig.sConnectionString))
+        using (SqlConnection cn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cm = new SqlCommand(AppConfig.sUpdateTruckLoadInfo, cn))
             {

@@ -69,12 +69,12 @@ public sealed class RecordStore2
         {
             // WriteEntry needs a registered source, so the source is created first if missing.
             // Creating a source needs rights to write the event log registration.
-            if (!EventLog.SourceExists(AppConfig.SQLErrorLog))
+            if (!EventLog.SourceExists(AppConfig.EventSourceName))
             {
-                EventLog.CreateEventSource(AppConfig.SQLErrorLog, SystemEventLog.EventLogName);
+                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
             }
 
-            EventLog.WriteEntry(AppConfig.SQLErrorLog, ex.Message, EventLogEntryType.Error);
+            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
             // The message is shown after logging, so the event log entry exists even while the
             // modal box is open.
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -141,12 +141,12 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.SQLErrorLog))
+            if (!EventLog.SourceExists(AppConfig.EventSourceName))
             {
-                EventLog.CreateEventSource(AppConfig.SQLErrorLog, SystemEventLog.EventLogName);
+                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
             }
 
-            EventLog.WriteEntry(AppConfig.SQLErrorLog, ex.Message, EventLogEntryType.Error);
+            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
             Success = false;
         }
@@ -204,12 +204,12 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.SQLErrorLog))
+            if (!EventLog.SourceExists(AppConfig.EventSourceName))
             {
-                EventLog.CreateEventSource(AppConfig.SQLErrorLog, SystemEventLog.EventLogName);
+                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
             }
 
-            EventLog.WriteEntry(AppConfig.SQLErrorLog, ex.Message, EventLogEntryType.Error);
+            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         finally
@@ -258,12 +258,12 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.SQLErrorLog))
+            if (!EventLog.SourceExists(AppConfig.EventSourceName))
             {
-                EventLog.CreateEventSource(AppConfig.SQLErrorLog, SystemEventLog.EventLogName);
+                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
             }
 
-            EventLog.WriteEntry(AppConfig.SQLErrorLog, ex.Message, EventLogEntryType.Error);
+            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         finally
@@ -303,12 +303,12 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.SQLErrorLog))
+            if (!EventLog.SourceExists(AppConfig.EventSourceName))
             {
-                EventLog.CreateEventSource(AppConfig.SQLErrorLog, SystemEventLog.EventLogName);
+                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
             }
 
-            EventLog.WriteEntry(AppConfig.SQLErrorLog, ex.Message, EventLogEntryType.Error);
+            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         finally
@@ -341,12 +341,12 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.SQLErrorLog))
+            if (!EventLog.SourceExists(AppConfig.EventSourceName))
             {
-                EventLog.CreateEventSource(AppConfig.SQLErrorLog, SystemEventLog.EventLogName);
+                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
             }
 
-            EventLog.WriteEntry(AppConfig.SQLErrorLog, ex.Message, EventLogEntryType.Error);
+            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         finally
@@ -385,12 +385,12 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.SQLErrorLog))
+            if (!EventLog.SourceExists(AppConfig.EventSourceName))
             {
-                EventLog.CreateEventSource(AppConfig.SQLErrorLog, SystemEventLog.EventLogName);
+                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
             }
 
-            EventLog.WriteEntry(AppConfig.SQLErrorLog, ex.Message, EventLogEntryType.Error);
+            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
             Exists = false;
         }
@@ -427,12 +427,12 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.SQLErrorLog))
+            if (!EventLog.SourceExists(AppConfig.EventSourceName))
             {
-                EventLog.CreateEventSource(AppConfig.SQLErrorLog, SystemEventLog.EventLogName);
+                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
             }
 
-            EventLog.WriteEntry(AppConfig.SQLErrorLog, ex.Message, EventLogEntryType.Error);
+            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
             Exists = false;
         }

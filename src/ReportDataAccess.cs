@@ -18,7 +18,7 @@ public sealed class ReportDataAccess
     {
         var result = false;
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103526152), c))
             {
@@ -50,9 +50,9 @@ public sealed class ReportDataAccess
                 {
                     // Creating an event source needs administrative rights; without them this
                     // throws inside the catch and escapes the method.
-                    var success = !EventLog.SourceExists(AppConfig.mz);
-                    if (success) { EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                     result = false;
@@ -77,7 +77,7 @@ public sealed class ReportDataAccess
     {
         var result = false;
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103526032), c))
             {
@@ -107,9 +107,9 @@ public sealed class ReportDataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var success = !EventLog.SourceExists(AppConfig.mz);
-                    if (success) { EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                     result = false;
@@ -127,7 +127,7 @@ public sealed class ReportDataAccess
     {
         var retQuest = new DataTable();
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103525962), c))
             {
@@ -145,9 +145,9 @@ public sealed class ReportDataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var success = !EventLog.SourceExists(AppConfig.mz);
-                    if (success) { EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                 }
@@ -164,7 +164,7 @@ public sealed class ReportDataAccess
     {
         var result = -1;
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103525895), c))
             {
@@ -188,9 +188,9 @@ public sealed class ReportDataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var success = !EventLog.SourceExists(AppConfig.mz);
-                    if (success) { EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                 }
@@ -207,7 +207,7 @@ public sealed class ReportDataAccess
     {
         var affectedRows = 0;
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103526830), c))
             {
@@ -223,9 +223,9 @@ public sealed class ReportDataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var success = !EventLog.SourceExists(AppConfig.mz);
-                    if (success) { EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                     return false;

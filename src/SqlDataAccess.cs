@@ -17,7 +17,7 @@ public sealed class SqlDataAccess
     {
         var result = false;
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103513230), c))
             {
@@ -81,7 +81,7 @@ public sealed class SqlDataAccess
     {
         var result = false;
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103518159), c))
             {
@@ -137,7 +137,7 @@ public sealed class SqlDataAccess
     {
         var result = new DataTable();
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103517990), c))
             {
@@ -171,7 +171,7 @@ public sealed class SqlDataAccess
     {
         var result = new DataTable();
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103517836), c))
             {
@@ -208,7 +208,7 @@ public sealed class SqlDataAccess
     {
         var ret = -1;
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103518688), c))
             {
@@ -258,7 +258,7 @@ public sealed class SqlDataAccess
     {
         var result = 0;
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103518399), c))
             {
@@ -301,7 +301,7 @@ public sealed class SqlDataAccess
     {
         var result = -1;
 
-        using (var c = new SqlConnection(AppConfig.my))
+        using (var c = new SqlConnection(AppConfig.ConnectionString))
         {
             using (var cmd = new SqlCommand(ResourceStrings.lz(1103519163), c))
             {

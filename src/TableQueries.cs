@@ -4,6 +4,12 @@ using System.Data;
 // The class for a singular TableQueries instance
 public sealed partial class TableQueries : ProcessRecord
 {
+    public enum ItemState
+    {
+        New = ProcessRecord.RecordPhase.New,
+        Populated = ProcessRecord.RecordPhase.Saved
+    }
+
     public Record2 Handle;
     private int firstNumber;
     private int secondNumber;

@@ -205,13 +205,13 @@ public sealed class Record : ProcessRecord
 
     private bool InsertEntry()
     {
-        SetEntryId(EntryRules.Insert(GetRecordId(), GetGroupId()));
+        SetEntryId(EntryRules.InsertReturningId(GetRecordId(), GetGroupId()));
         return !(GetEntryId() == -1);
     }
 
     private bool UpdateEntry()
     {
-        return EntryRules.Update(GetEntryId(), GetRecordId(), GetGroupId());
+        return EntryRules.UpdateRecord(GetEntryId(), GetRecordId(), GetGroupId());
     }
 
     /// <summary>
@@ -222,7 +222,7 @@ public sealed class Record : ProcessRecord
     {
         int recordId = -1;
         int groupId = -1;
-        if (EntryRules.Read(entryId, ref recordId, ref groupId))
+        if (EntryRules.FindRecord(entryId, ref recordId, ref groupId))
         {
             ProcessRecord source = ProcessRecord.LoadRecord(recordId);
             return new Record(entryId, source.GetRecordId(), source.GetPageCode(), source.GetCreatedOn(), source.GetCategoryCode(), source.GetStatus(), source.GetModifiedOn(), source.GetWeight(), source.GetPriority(), groupId);
@@ -234,7 +234,7 @@ public sealed class Record : ProcessRecord
     {
         int entryId = -1;
         int groupId = -1;
-        if (EntryRules.ReadByKey(key, ref entryId, ref groupId))
+        if (EntryRules.FindRecordByCode(key, ref entryId, ref groupId))
         {
             // Here key is used both to find the entry and as the process record id.
             ProcessRecord source = ProcessRecord.LoadRecord(key);
@@ -272,12 +272,12 @@ public sealed class Record : ProcessRecord
 
     public static DataTable GetAllEntries()
     {
-        return EntryRules.GetAll();
+        return EntryRules.LoadAllRecords();
     }
 
     public bool Validate()
     {
-        if (!EntryRules.Exists(GetEntryId()))
+        if (!EntryRules.DeleteRecord(GetEntryId()))
         {
             return false;
         }
@@ -286,7 +286,7 @@ public sealed class Record : ProcessRecord
 
     public bool HasFlag(Catalog.CategoryKind kind)
     {
-        return EntryRules.HasFlag(GetEntryId(), (int)kind);
+        return EntryRules.GetBoolScalar(GetEntryId(), (int)kind);
     }
 
     /// <summary>
@@ -309,42 +309,42 @@ public sealed class Record : ProcessRecord
 
     public static bool HasFlagFor(int entryId, Catalog.CategoryKind kind)
     {
-        return EntryRules.HasFlag(entryId, (int)kind);
+        return EntryRules.GetBoolScalar(entryId, (int)kind);
     }
 
     public bool IsFlagClear(Catalog.CategoryKind kind)
     {
-        return EntryRules.IsFlagClear(GetEntryId(), (int)kind);
+        return EntryRules.RecordExists(GetEntryId(), (int)kind);
     }
 
     public byte GetFlagValue(Catalog.CategoryKind kind)
     {
-        return EntryRules.GetFlagValue(GetEntryId(), (int)kind);
+        return EntryRules.GetByteScalar(GetEntryId(), (int)kind);
     }
 
     public static byte GetFlagValueFor(int entryId, Catalog.CategoryKind kind)
     {
-        return EntryRules.GetFlagValue(entryId, (int)kind);
+        return EntryRules.GetByteScalar(entryId, (int)kind);
     }
 
     public static bool TestFlagValueFor(int entryId, Catalog.CategoryKind kind)
     {
-        return EntryRules.GetFlagValue(entryId, (int)kind) > 0;
+        return EntryRules.GetByteScalar(entryId, (int)kind) > 0;
     }
 
     public bool HasNonZeroFlag(Catalog.CategoryKind kind)
     {
-        return EntryRules.GetFlagValue(GetEntryId(), (int)kind) > 0;
+        return EntryRules.GetByteScalar(GetEntryId(), (int)kind) > 0;
     }
 
     public static bool IsFlagSetFor(int entryId, Catalog.CategoryKind kind)
     {
-        return EntryRules.IsFlagSet(entryId, (int)kind);
+        return EntryRules.HasMatch(entryId, (int)kind);
     }
 
     public bool IsFlagSet(Catalog.CategoryKind kind)
     {
-        return EntryRules.IsFlagSet(GetEntryId(), (int)kind);
+        return EntryRules.HasMatch(GetEntryId(), (int)kind);
     }
 
     public Member GetSchedule(Catalog.CategoryKind kind)

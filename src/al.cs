@@ -48,11 +48,11 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSource))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSource, ResourceStrings.Get(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.EventSource, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     result = false;
                 }
@@ -81,11 +81,11 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSource))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSource, ResourceStrings.Get(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.EventSource, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -114,11 +114,11 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSource))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSource, ResourceStrings.Get(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.EventSource, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -153,11 +153,11 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSource))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSource, ResourceStrings.Get(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.EventSource, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -188,11 +188,11 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSource))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSource, ResourceStrings.Get(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.EventSource, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
@@ -221,11 +221,11 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSource))
+                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSource, ResourceStrings.Get(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.EventSource, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }

@@ -6,6 +6,20 @@ using System.Windows.Forms;
 
 public sealed partial class License
 {
+    public enum LicenseKind
+    {
+        Standard,
+        Renewed,
+        Upgraded,
+        Transferred
+    }
+
+    public enum LicenseState
+    {
+        New,
+        Saved
+    }
+
     public Record2 Region;
 
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -364,7 +378,7 @@ public sealed partial class License
         // weight; the two must stay the same.
         record.SetCategoryCode(5);
 
-        record.SetStatus(ProcessRecord.PageStatus.Completed);
+        record.SetStatus(ProcessRecord.PageStatus.Closed);
 
         record.SetModifiedOn(DateTime.Now);
 
@@ -403,7 +417,7 @@ public sealed partial class License
         // Category 2 must match the RecordItem loaded for the weight below.
         record.SetCategoryCode(2);
 
-        record.SetStatus(ProcessRecord.PageStatus.Completed);
+        record.SetStatus(ProcessRecord.PageStatus.Closed);
 
         record.SetModifiedOn(DateTime.Now);
 
@@ -474,7 +488,7 @@ public sealed partial class License
         int tmp = toupRooMovSt == LicenseKind.Upgraded ? 4 : 3;
         record.SetCategoryCode(tmp);
 
-        record.SetStatus(ProcessRecord.PageStatus.Completed);
+        record.SetStatus(ProcessRecord.PageStatus.Closed);
 
         record.SetModifiedOn(DateTime.Now);
 
@@ -532,6 +546,12 @@ public sealed partial class License
 
 public sealed partial class Registration
 {
+    public enum RegistrationStage
+    {
+        New,
+        Saved
+    }
+
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
     private int number;
     [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
@@ -560,7 +580,7 @@ public sealed partial class Registration
     {
         SetNumber(serverID);
         SetGroup(cmpID);
-        Profile = Formatter.jw(cmpID);
+        Profile = Formatter.ForCode(cmpID);
         SetTitle(addr);
         SetDescription(dis);
         SetEnabled(st);
@@ -751,7 +771,7 @@ public sealed class DataAccess
         bool ret = false;
         // Opened inside the try block, so a failed connection is reported like any other
         // SqlException, while the using blocks still dispose the connection and command.
-        using (SqlConnection cnn = new SqlConnection(AppConfig.my))
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520293), cnn))
             {
@@ -814,12 +834,12 @@ public sealed class DataAccess
                 {
                     // Registering an event source needs administrative rights; without them this
                     // call throws inside the catch block and the message box is not shown.
-                    bool noSource = !EventLog.SourceExists(AppConfig.mz);
+                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
                     if (noSource)
                     {
-                        EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     ret = false;
                 }
@@ -834,7 +854,7 @@ public sealed class DataAccess
     public static bool LoadRecordByCode(int serverID, ref int cmpID, ref DateTime rmDate, ref float rmCost, ref int stfID, ref bool staffOK, ref DateTime regTm, ref int byID, ref int plugHit)
     {
         bool ret = false;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.my))
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521040), cnn))
             {
@@ -889,12 +909,12 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.mz);
+                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
                     if (noSource)
                     {
-                        EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     ret = false;
                 }
@@ -905,7 +925,7 @@ public sealed class DataAccess
     public static DataTable ListAll()
     {
         DataTable dt = new DataTable();
-        using (SqlConnection cnn = new SqlConnection(AppConfig.my))
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520913), cnn))
             {
@@ -926,12 +946,12 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.mz);
+                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
                     if (noSource)
                     {
-                        EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -941,7 +961,7 @@ public sealed class DataAccess
     public static int InsertRecord(int serverID, DateTime rmDate, float rmCost, int stfID)
     {
         int r = -1;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.my))
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
 
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520856), cnn))
@@ -966,12 +986,12 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.mz);
+                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
                     if (noSource)
                     {
-                        EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -981,7 +1001,7 @@ public sealed class DataAccess
     public static bool UpdateRecord(int serverID, int cmpID, DateTime rmDate, float rmCost, int stfID)
     {
         int n = 0;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.my))
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521612), cnn))
             {
@@ -997,12 +1017,12 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.mz);
+                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
                     if (noSource)
                     {
-                        EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     // Returns from inside the using blocks, which still dispose the command and
                     // connection.
@@ -1017,7 +1037,7 @@ public sealed class DataAccess
     public static bool UpdateStatus(int serverID, int cmpID, int staffID)
     {
         int n = 0;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.my))
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521456), cnn))
             {
@@ -1034,12 +1054,12 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.mz);
+                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
                     if (noSource)
                     {
-                        EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
@@ -1050,7 +1070,7 @@ public sealed class DataAccess
     public static bool RecordExists(int serverID)
     {
         bool ret = false;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.my))
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103526272), cnn))
             {
@@ -1070,12 +1090,12 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var noSource = !EventLog.SourceExists(AppConfig.mz);
+                    var noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
                     if (noSource)
                     {
-                        EventLog.CreateEventSource(AppConfig.mz, ResourceStrings.lz(1103522613));
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                     }
-                    EventLog.WriteEntry(AppConfig.mz, ex.Message, EventLogEntryType.Error);
+                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
