@@ -92,7 +92,7 @@ public sealed partial class Catalog
     {
         // The id returned by the insert becomes the kind, cast without any range check.
         SetKind((CategoryKind)RecordStore.InsertRecord(GetLabel(), GetCode(), GetWeight()));
-        bool added = GetLabel() != string.Empty;
+        bool added = (int)GetKind() != -1;
         return added;
     }
 

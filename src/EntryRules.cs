@@ -19,6 +19,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_Exists", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@levelID", levelID);
 
             try
@@ -60,6 +61,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_ExistsByName", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@levelName", levelCode);
 
             try
@@ -100,6 +102,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_GetList", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             try
             {
                 connection.Open();
@@ -129,6 +132,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_Add", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("sideLength", sideLength);
             command.Parameters.AddWithValue("maxTime", maxTime);
 
@@ -159,6 +163,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_Update", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@levelID", levelID);
             command.Parameters.AddWithValue("sideLength", sideLength);
             command.Parameters.AddWithValue("maxTime", maxTime);
@@ -187,6 +192,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_Delete", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@levelID", LevelID);
 
             try
@@ -213,6 +219,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_GetFlag", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@levelID", levelID);
             command.Parameters.AddWithValue("@value", value);
 
@@ -245,6 +252,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_RecordExists", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@levelID", levelID);
             command.Parameters.AddWithValue("@value", value);
 
@@ -276,6 +284,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_GetByte", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@levelID", levelID);
             command.Parameters.AddWithValue("@value", value);
 
@@ -308,6 +317,7 @@ public sealed class EntryRules
         using (var connection = new SqlConnection(AppConfig.ConnectionString))
         using (var command = new SqlCommand("dbo.Level_HasMatch", connection))
         {
+            command.CommandType = CommandType.StoredProcedure;
             command.Parameters.AddWithValue("@levelID", levelID);
             command.Parameters.AddWithValue("@value", value);
 

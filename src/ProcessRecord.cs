@@ -239,7 +239,7 @@ public class ProcessRecord
         var weight = 0f;
         var priority = -1;
 
-        var success = RecordRepository2.ReadRecord(recordId, ref pageCode, ref createdOn, ref categoryCode, ref status, ref modifiedOn,
+        var success = RecordRepository2.ReadRecordById(recordId, ref pageCode, ref createdOn, ref categoryCode, ref status, ref modifiedOn,
             ref weight, ref priority);
 
         if (success)

@@ -380,9 +380,6 @@ public sealed class RecordDataAccess
         }
     }
 
-    /// <summary>
-    /// Only the id parameter is bound. The name argument is never sent to the command.
-    /// </summary>
     public static bool UpdateNameById(int id, string name)
     {
        int rowsAffected = 0;
@@ -391,6 +388,7 @@ public sealed class RecordDataAccess
             using (SqlCommand command = new SqlCommand(ResourceStrings.Get(1103517223), connection))
             {
                 command.Parameters.AddWithValue(ResourceStrings.Get(1103516212), id);
+                command.Parameters.AddWithValue(ResourceStrings.Get(1103516850), name);
                try
                {
                     connection.Open();

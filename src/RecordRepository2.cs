@@ -106,6 +106,66 @@ using System.Windows.Forms;
         }
 
 
+        /// <summary>
+        /// Same as ReadRecord, but finds the row by its identificador and hands back its idusuario.
+        /// </summary>
+        public static bool ReadRecordById(int identificador, ref int idUsuario, ref DateTime fecha, ref int puntaje,
+            ref byte nivel, ref DateTime tiempo, ref float movimientos, ref int nroJuego)
+        {
+
+            bool devolver = false;
+
+            using (SqlConnection con = new SqlConnection(AppConfig.ConnectionString))
+            using (SqlCommand comando = new SqlCommand(
+                       @"SELECT idusuario,fecha,puntaje,nivel,tiempo,
+                                movimientos,nroJuego 
+                                  FROM Scores WHERE identificador =@identificador"
+                        , con))
+            {
+                comando.Parameters.AddWithValue("@identificador", identificador);
+
+                try
+                {
+                    con.Open();
+
+                    using (SqlDataReader dr = comando.ExecuteReader())
+                    {
+                        devolver = dr.Read();
+
+                        if (devolver)
+                        {
+                            idUsuario = (int)dr["idusuario"];
+                            fecha = (DateTime)dr["fecha"];
+                            puntaje = (int)dr["puntaje"];
+                            nivel = (byte)dr["nivel"];
+                            tiempo = (DateTime)dr["tiempo"];
+                            movimientos = Convert.ToSingle(dr["movimientos"]);
+                            nroJuego = (int)dr["nroJuego"];
+                        }
+                    }
+                }
+                catch (SqlException error)
+                {
+                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
+
+                    if (!existeFuenteEventos)
+                    {
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                    }
+
+                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+
+                    MessageBox.Show("ERROR:" + error.Message, "NERR",
+                        MessageBoxButtons.OK, MessageBoxIcon.Error);
+
+                    devolver = false;
+                }
+            }
+
+            return devolver;
+        }
+
+
 		/// <summary>
 		/// Returns every Scores row. It returns an empty DataTable with no columns both when the
 		/// table is empty and when the query fails.

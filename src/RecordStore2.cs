@@ -26,6 +26,7 @@ public sealed class RecordStore2
 
         SqlConnection cn = new SqlConnection(AppConfig.ConnectionString);
         SqlCommand cmd = new SqlCommand("uspEmail_GetEmail", cn);
+        cmd.CommandType = CommandType.StoredProcedure;
         cmd.Parameters.AddWithValue("@EmailId", EmailId);
 
         try
@@ -106,6 +107,7 @@ public sealed class RecordStore2
 
         SqlConnection cn = new SqlConnection(AppConfig.ConnectionString);
         SqlCommand cmd = new SqlCommand("uspEmail_GetEmail", cn);
+        cmd.CommandType = CommandType.StoredProcedure;
         cmd.Parameters.AddWithValue("@Key", Key);
 
         try
@@ -173,6 +175,7 @@ public sealed class RecordStore2
 
         SqlConnection cn = new SqlConnection(AppConfig.ConnectionString);
         SqlCommand cmd = new SqlCommand("uspEmail_tAddEmail", cn);
+        cmd.CommandType = CommandType.StoredProcedure;
         cmd.Parameters.AddWithValue("@Recipients", Recipients);
         cmd.Parameters.AddWithValue("@Subject", Subject);
         // Null strings are sent as DBNull.Value because a parameter whose value is null is not
@@ -235,6 +238,7 @@ public sealed class RecordStore2
 
         SqlConnection cn = new SqlConnection(AppConfig.ConnectionString);
         SqlCommand cmd = new SqlCommand("uspEmail_tUpdateEmail", cn);
+        cmd.CommandType = CommandType.StoredProcedure;
         cmd.Parameters.AddWithValue("@EmailId", EmailId);
         cmd.Parameters.AddWithValue("@Recipients", Recipients);
         cmd.Parameters.AddWithValue("@Subject", Subject);
@@ -287,6 +291,7 @@ public sealed class RecordStore2
 
         SqlConnection cn = new SqlConnection(AppConfig.ConnectionString);
         SqlCommand cmd = new SqlCommand("uspEmail_GetUnprocessedEmailRequests", cn);
+        cmd.CommandType = CommandType.StoredProcedure;
 
         try
         {
@@ -332,6 +337,7 @@ public sealed class RecordStore2
 
         SqlConnection cn = new SqlConnection(AppConfig.ConnectionString);
         SqlCommand cmd = new SqlCommand("uspEmail_tDeleteEmail", cn);
+        cmd.CommandType = CommandType.StoredProcedure;
         cmd.Parameters.AddWithValue("@EmailId", EmailId);
 
         try
@@ -371,6 +377,7 @@ public sealed class RecordStore2
 
         SqlConnection cn = new SqlConnection(AppConfig.ConnectionString);
         SqlCommand cmd = new SqlCommand("uspEmail_EmailIdExists", cn);
+        cmd.CommandType = CommandType.StoredProcedure;
         cmd.Parameters.AddWithValue("@EmailId", EmailId);
 
         try
@@ -415,6 +422,7 @@ public sealed class RecordStore2
 
         SqlConnection cn = new SqlConnection(AppConfig.ConnectionString);
         SqlCommand cmd = new SqlCommand("uspEmail_KeyExists", cn);
+        cmd.CommandType = CommandType.StoredProcedure;
         cmd.Parameters.AddWithValue("@Key", Key);
 
         try

@@ -189,7 +189,7 @@ public sealed partial class TableQueries : ProcessRecord
     }
     public static int GetCount(int key)
     {
-        int count = GetCount(key);
+        int count = AuditedRecordStore.FindRecordId(key);
         return count;
     }
     public static DataTable LoadTable(int key)

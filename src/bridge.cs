@@ -668,9 +668,7 @@ public sealed partial class Registration
         bool found = RecordDataAccess.TryGetByCode(cmpID, ref serverID, ref addr, ref dis, ref st);
         if (found)
         {
-            // The looked-up number is passed as both number and group, so Profile is built from
-            // the number and the code passed in is not kept.
-            ret = new Registration(serverID, serverID, addr, dis, st);
+            ret = new Registration(serverID, cmpID, addr, dis, st);
         }
         else
         {

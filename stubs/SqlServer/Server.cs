@@ -187,10 +187,7 @@ namespace SqlServerStandIn
             string sql = Encoding.Unicode.GetString(message, headers, message.Length - headers);
             lock (connection)
             {
-                Match call = ProcedureCall.Match(Translate(sql));
-                bool ok = call.Success && FindProcedure(call.Groups[1].Value) != null
-                    ? RunProcedure(call.Groups[1].Value, NoParameters(), reply, Tokens.More)
-                    : RunText(sql, NoParameters(), reply, Tokens.DoneToken);
+                bool ok = RunBatch(sql, NoParameters(), reply, Tokens.DoneToken);
                 reply.Done(Tokens.DoneToken, (ushort)(ok ? 0 : Tokens.Failed), 0, 0);
             }
         }
@@ -216,7 +213,7 @@ namespace SqlServerStandIn
                 {
                     // The statement and its declaration come first; the values are bound by name.
                     string sql = (string)values[0];
-                    bool ok = RunText(sql, parameters, reply, Tokens.DoneInProc);
+                    bool ok = RunBatch(sql, parameters, reply, Tokens.DoneInProc);
                     reply.ReturnStatus(ok ? 0 : -6);
                     reply.Done(Tokens.DoneProc, (ushort)(ok ? 0 : Tokens.Failed), 0, 0);
                 }
@@ -237,6 +234,17 @@ namespace SqlServerStandIn
             sql = Regex.Replace(sql, @"\bdbo\.", "", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bSCOPE_IDENTITY\s*\(\s*\)", "last_insert_rowid()", RegexOptions.IgnoreCase);
             return Regex.Replace(sql, @"\bINT\s+IDENTITY\s*\(\s*1\s*,\s*1\s*\)\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
+        }
+
+        /// <summary>
+        /// A batch that is only a procedure's name runs that procedure with no parameters, as SQL Server does.
+        /// </summary>
+        private bool RunBatch(string sql, Dictionary<string, object> parameters, Tokens reply, byte token)
+        {
+            Match call = ProcedureCall.Match(Translate(sql));
+            return call.Success && FindProcedure(call.Groups[1].Value) != null
+                ? RunProcedure(call.Groups[1].Value, NoParameters(), reply, Tokens.More)
+                : RunText(sql, parameters, reply, token);
         }
 
         /// <summary>
