@@ -219,7 +219,7 @@ namespace SqlServerStandIn
                 }
                 else
                 {
-                    RunProcedure(name, parameters, reply, 0);
+                    RunProcedure(Translate(name), parameters, reply, 0);
                 }
             }
         }
