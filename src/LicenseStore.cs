@@ -15,29 +15,9 @@ public sealed class LicenseStore
     /// </summary>
     public static int ir(int cmpID, int brachID, int rmID, DateTime rmDate, DateTime regTm, string rmNme, float rmCost, bool staffOK, byte rmSts, int plgHit)
     {
-        int r = -1;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
-        {
-            using (SqlCommand cmdd = new SqlCommand("INSERT INTO License (Duration, RegionId, TierId, Issued, Expires, Holder, Score, Active, Kind, Attempts) VALUES (@Duration, @RegionId, @TierId, @Issued, @Expires, @Holder, @Score, @Active, @Kind, @Attempts);SELECT SCOPE_IDENTITY()", cnn))
-            {
-                AddValues(cmdd, cmpID, brachID, rmID, rmDate, regTm, rmNme, rmCost, staffOK, rmSts, plgHit);
-                try
-                {
-                    cnn.Open();
-                    object result = cmdd.ExecuteScalar();
-                    int value = 0;
-                    if (result != null && int.TryParse(result.ToString(), out value))
-                    {
-                        r = value;
-                    }
-                }
-                catch (SqlException ex)
-                {
-                    Report(ex);
-                }
-            }
-        }
-        return r;
+        SqlCommand cmdd = Command("INSERT INTO License (Duration, RegionId, TierId, Issued, Expires, Holder, Score, Active, Kind, Attempts) VALUES (@Duration, @RegionId, @TierId, @Issued, @Expires, @Holder, @Score, @Active, @Kind, @Attempts);SELECT SCOPE_IDENTITY()");
+        AddValues(cmdd, cmpID, brachID, rmID, rmDate, regTm, rmNme, rmCost, staffOK, rmSts, plgHit);
+        return Scalar(cmdd);
     }
 
     /// <summary>
@@ -45,26 +25,10 @@ public sealed class LicenseStore
     /// </summary>
     public static bool ir(int cmpID, int serverID, int brachID, int rmID, DateTime rmDate, DateTime regTm, string rmNme, float rmCost, bool staffOK, byte rmSts, int plgHit)
     {
-        int n = 0;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
-        {
-            using (SqlCommand cmdd = new SqlCommand("UPDATE License SET Duration = @Duration, RegionId = @RegionId, TierId = @TierId, Issued = @Issued, Expires = @Expires, Holder = @Holder, Score = @Score, Active = @Active, Kind = @Kind, Attempts = @Attempts WHERE Serial = @Serial", cnn))
-            {
-                cmdd.Parameters.AddWithValue("@Serial", (object)serverID);
-                AddValues(cmdd, cmpID, brachID, rmID, rmDate, regTm, rmNme, rmCost, staffOK, rmSts, plgHit);
-                try
-                {
-                    cnn.Open();
-                    n = cmdd.ExecuteNonQuery();
-                }
-                catch (SqlException ex)
-                {
-                    Report(ex);
-                    return false;
-                }
-            }
-        }
-        return n > 0;
+        SqlCommand cmdd = Command("UPDATE License SET Duration = @Duration, RegionId = @RegionId, TierId = @TierId, Issued = @Issued, Expires = @Expires, Holder = @Holder, Score = @Score, Active = @Active, Kind = @Kind, Attempts = @Attempts WHERE Serial = @Serial");
+        cmdd.Parameters.AddWithValue("@Serial", (object)serverID);
+        AddValues(cmdd, cmpID, brachID, rmID, rmDate, regTm, rmNme, rmCost, staffOK, rmSts, plgHit);
+        return NonQuery(cmdd);
     }
 
     /// <summary>
@@ -73,37 +37,35 @@ public sealed class LicenseStore
     public static bool ir(int serverID, ref int cmpID, ref int brachID, ref int rmID, ref DateTime rmDate, ref DateTime regTm, ref string rmNme, ref float rmCost, ref bool staffOK, ref byte rmSts, ref int plgHit)
     {
         bool ret = false;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
+        SqlCommand cmdd = Command("SELECT Duration, RegionId, TierId, Issued, Expires, Holder, Score, Active, Kind, Attempts FROM License WHERE Serial = @Serial");
+        cmdd.Parameters.AddWithValue("@Serial", (object)serverID);
+        using (cmdd.Connection)
+        using (cmdd)
         {
-            using (SqlCommand cmdd = new SqlCommand("SELECT Duration, RegionId, TierId, Issued, Expires, Holder, Score, Active, Kind, Attempts FROM License WHERE Serial = @Serial", cnn))
+            try
             {
-                cmdd.Parameters.AddWithValue("@Serial", (object)serverID);
-                try
+                cmdd.Connection.Open();
+                using (SqlDataReader dr = cmdd.ExecuteReader())
                 {
-                    cnn.Open();
-                    using (SqlDataReader dr = cmdd.ExecuteReader())
+                    if (dr.Read())
                     {
-                        if (dr.Read())
-                        {
-                            ret = true;
-                            cmpID = (int)dr["Duration"];
-                            brachID = (int)dr["RegionId"];
-                            rmID = (int)dr["TierId"];
-                            rmDate = (DateTime)dr["Issued"];
-                            regTm = (DateTime)dr["Expires"];
-                            rmNme = (string)dr["Holder"];
-                            rmCost = Convert.ToSingle(dr["Score"]);
-                            staffOK = (bool)dr["Active"];
-                            rmSts = (byte)dr["Kind"];
-                            plgHit = (int)dr["Attempts"];
-                        }
+                        ret = true;
+                        cmpID = (int)dr["Duration"];
+                        brachID = (int)dr["RegionId"];
+                        rmID = (int)dr["TierId"];
+                        rmDate = (DateTime)dr["Issued"];
+                        regTm = (DateTime)dr["Expires"];
+                        rmNme = (string)dr["Holder"];
+                        rmCost = Convert.ToSingle(dr["Score"]);
+                        staffOK = (bool)dr["Active"];
+                        rmSts = (byte)dr["Kind"];
+                        plgHit = (int)dr["Attempts"];
                     }
                 }
-                catch (SqlException ex)
-                {
-                    Report(ex);
-                    ret = false;
-                }
+            }
+            catch (SqlException ex)
+            {
+                Report(ex);
             }
         }
         return ret;
@@ -111,7 +73,7 @@ public sealed class LicenseStore
 
     public static DataTable ir()
     {
-        return Table("SELECT * FROM License", -1);
+        return Table(Command("SELECT * FROM License"));
     }
 
     /// <summary>
@@ -119,7 +81,9 @@ public sealed class LicenseStore
     /// </summary>
     public static DataTable ir(int brachID)
     {
-        return Table("SELECT * FROM License WHERE RegionId = @RegionId", brachID);
+        SqlCommand cmdd = Command("SELECT * FROM License WHERE RegionId = @RegionId");
+        cmdd.Parameters.AddWithValue("@RegionId", (object)brachID);
+        return Table(cmdd);
     }
 
     /// <summary>
@@ -128,30 +92,10 @@ public sealed class LicenseStore
     /// </summary>
     public static int ir(int pageCode, int rmID)
     {
-        int r = -1;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
-        {
-            using (SqlCommand cmdd = new SqlCommand("SELECT l.Serial FROM License l INNER JOIN Scores s ON s.identificador = l.Duration WHERE s.idusuario = @PageCode AND l.TierId = @TierId", cnn))
-            {
-                cmdd.Parameters.AddWithValue("@PageCode", (object)pageCode);
-                cmdd.Parameters.AddWithValue("@TierId", (object)rmID);
-                try
-                {
-                    cnn.Open();
-                    object result = cmdd.ExecuteScalar();
-                    int value = 0;
-                    if (result != null && int.TryParse(result.ToString(), out value))
-                    {
-                        r = value;
-                    }
-                }
-                catch (SqlException ex)
-                {
-                    Report(ex);
-                }
-            }
-        }
-        return r;
+        SqlCommand cmdd = Command("SELECT l.Serial FROM License l INNER JOIN Scores s ON s.identificador = l.Duration WHERE s.idusuario = @PageCode AND l.TierId = @TierId");
+        cmdd.Parameters.AddWithValue("@PageCode", (object)pageCode);
+        cmdd.Parameters.AddWithValue("@TierId", (object)rmID);
+        return Scalar(cmdd);
     }
 
     /// <summary>
@@ -159,25 +103,14 @@ public sealed class LicenseStore
     /// </summary>
     public static bool ro(int serverID)
     {
-        int n = 0;
-        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
-        {
-            using (SqlCommand cmdd = new SqlCommand("UPDATE License SET Active = 0 WHERE Serial = @Serial", cnn))
-            {
-                cmdd.Parameters.AddWithValue("@Serial", (object)serverID);
-                try
-                {
-                    cnn.Open();
-                    n = cmdd.ExecuteNonQuery();
-                }
-                catch (SqlException ex)
-                {
-                    Report(ex);
-                    return false;
-                }
-            }
-        }
-        return n > 0;
+        SqlCommand cmdd = Command("UPDATE License SET Active = 0 WHERE Serial = @Serial");
+        cmdd.Parameters.AddWithValue("@Serial", (object)serverID);
+        return NonQuery(cmdd);
+    }
+
+    private static SqlCommand Command(string sql)
+    {
+        return new SqlCommand(sql, new SqlConnection(AppConfig.ConnectionString));
     }
 
     private static void AddValues(SqlCommand cmdd, int cmpID, int brachID, int rmID, DateTime rmDate, DateTime regTm, string rmNme, float rmCost, bool staffOK, byte rmSts, int plgHit)
@@ -194,29 +127,78 @@ public sealed class LicenseStore
         cmdd.Parameters.AddWithValue("@Attempts", (object)plgHit);
     }
 
-    private static DataTable Table(string sql, int brachID)
+    /// <summary>
+    /// The first column of the first row as an int, or -1 when there is none or the command fails.
+    /// </summary>
+    private static int Scalar(SqlCommand cmdd)
+    {
+        int r = -1;
+        using (cmdd.Connection)
+        using (cmdd)
+        {
+            try
+            {
+                cmdd.Connection.Open();
+                object result = cmdd.ExecuteScalar();
+                int value = 0;
+                if (result != null && int.TryParse(result.ToString(), out value))
+                {
+                    r = value;
+                }
+            }
+            catch (SqlException ex)
+            {
+                Report(ex);
+            }
+        }
+        return r;
+    }
+
+    /// <summary>
+    /// True only when at least one row changed; false for no row or a failed command.
+    /// </summary>
+    private static bool NonQuery(SqlCommand cmdd)
+    {
+        int n = 0;
+        using (cmdd.Connection)
+        using (cmdd)
+        {
+            try
+            {
+                cmdd.Connection.Open();
+                n = cmdd.ExecuteNonQuery();
+            }
+            catch (SqlException ex)
+            {
+                Report(ex);
+            }
+        }
+        return n > 0;
+    }
+
+    /// <summary>
+    /// An empty table with no columns both when no rows match and when the command fails.
+    /// </summary>
+    private static DataTable Table(SqlCommand cmdd)
     {
         DataTable dt = new DataTable();
-        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
+        using (cmdd.Connection)
+        using (cmdd)
         {
-            using (SqlCommand cmdd = new SqlCommand(sql, cnn))
+            try
             {
-                cmdd.Parameters.AddWithValue("@RegionId", (object)brachID);
-                try
+                cmdd.Connection.Open();
+                using (var dr = cmdd.ExecuteReader())
                 {
-                    cnn.Open();
-                    using (var dr = cmdd.ExecuteReader())
+                    if (dr.HasRows)
                     {
-                        if (dr.HasRows)
-                        {
-                            dt.Load(dr);
-                        }
+                        dt.Load(dr);
                     }
                 }
-                catch (SqlException ex)
-                {
-                    Report(ex);
-                }
+            }
+            catch (SqlException ex)
+            {
+                Report(ex);
             }
         }
         return dt;

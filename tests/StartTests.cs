@@ -9,8 +9,8 @@ public sealed class StartTests
     [Fact]
     public void MainWindowOffersTheListsAndShowsTheChosenOne()
     {
-        var entry = new Catalog(Catalog.CategoryKind.Default, "Shown", "S-1", 1f);
-        entry.State = Catalog.ItemMode.Null;
+        var entry = new Catalog();
+        entry.SetLabel("Shown");
         Assert.True(entry.Advance());
         using (var window = new MainForm())
         {
