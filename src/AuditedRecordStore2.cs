@@ -3,6 +3,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.Diagnostics;
+using System.Security;
 
 /// <summary>
 /// Same data access pattern as RecordStore, but failures are written to the Windows event log and
@@ -45,16 +46,20 @@ public sealed class AuditedRecordStore2
                 catch (SqlException e)
                 {
                     // Create the source, if it does not already exist.
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        // Creating an event source needs administrative rights; if it fails, that
-                        // exception leaves the catch block and the original SQL error is not
-                        // shown.
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, "MyNewLog");
-                    }
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, "MyNewLog");
+                        }
 
-                    // Write an error entry to the event log.    
-                    EventLog.WriteEntry(AppConfig.EventSourceName, e.Message, EventLogEntryType.Error);
+                        // Write an error entry to the event log.    
+                        EventLog.WriteEntry(AppConfig.EventSourceName, e.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
                     MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.EventSourceName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
@@ -86,13 +91,20 @@ public sealed class AuditedRecordStore2
                 catch (SqlException e)
                 {
                     // Create the source, if it does not already exist.
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, "MyNewLog");
-                    }
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, "MyNewLog");
+                        }
 
-                    // Write an error entry to the event log.    
-                    EventLog.WriteEntry(AppConfig.EventSourceName, e.Message, EventLogEntryType.Error);
+                        // Write an error entry to the event log.    
+                        EventLog.WriteEntry(AppConfig.EventSourceName, e.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
                     // Like the other methods, an empty table with no columns comes back on error
                     // or when no rows match.
@@ -131,13 +143,20 @@ public sealed class AuditedRecordStore2
                 catch (SqlException e)
                 {
                     // Create the source, if it does not already exist.
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, "MyNewLog");
-                    }
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, "MyNewLog");
+                        }
 
-                    // Write an error entry to the event log.    
-                    EventLog.WriteEntry(AppConfig.EventSourceName, e.Message, EventLogEntryType.Error);
+                        // Write an error entry to the event log.    
+                        EventLog.WriteEntry(AppConfig.EventSourceName, e.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
                     MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.EventSourceName, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
@@ -170,13 +189,20 @@ public sealed class AuditedRecordStore2
                 catch (Exception e)
                 {
                     // Create the source, if it does not already exist.
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName,"MyNewLog");
-                    }
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName,"MyNewLog");
+                        }
 
-                    // Write an error entry to the event log.    
-                    EventLog.WriteEntry(AppConfig.EventSourceName, e.Message , EventLogEntryType.Error );
+                        // Write an error entry to the event log.    
+                        EventLog.WriteEntry(AppConfig.EventSourceName, e.Message , EventLogEntryType.Error );
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                         
                         MessageBox.Show("fnGetTruckLoadInfo ,  SqlException Error! Message=" + e.Message, AppConfig.EventSourceName , MessageBoxButtons.OK, MessageBoxIcon.Error);
 

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.Security;
 using System.Windows.Forms;
 
 /// <summary>
@@ -206,12 +207,19 @@ public sealed class LicenseStore
 
     private static void Report(SqlException ex)
     {
-        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-        if (noSource)
+        try
         {
-            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+            bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+            if (noSource)
+            {
+                EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+            }
+            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
         }
-        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+        catch (SecurityException)
+        {
+            // Without administrative rights there is no event log entry; the error is still shown.
+        }
         MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
     }
 }

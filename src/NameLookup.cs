@@ -1,6 +1,7 @@
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.Security;
 using System.Windows.Forms;
 
 /// <summary>
@@ -38,14 +39,18 @@ public sealed class NameLookup
                }
                catch (SqlException ex)
                {
-                     // Creating an event source requires administrative rights. Without them, this
-                     // call or SourceExists can throw inside the catch block, and that exception
-                     // escapes to the caller.
-                     if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                     try
                      {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                         if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                         {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                         }
+                         EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                      }
-                     EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                     catch (SecurityException)
+                     {
+                         // Without administrative rights there is no event log entry; the error is still shown.
+                     }
                      // The message box blocks until the user dismisses it. The method then returns
                      // false.
                      MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
@@ -85,11 +90,18 @@ public sealed class NameLookup
                }
                catch (SqlException ex)
                {
-                     if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                     try
                      {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                         if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                         {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                         }
+                         EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                      }
-                     EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                     catch (SecurityException)
+                     {
+                         // Without administrative rights there is no event log entry; the error is still shown.
+                     }
                      MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     found = false;
                }
@@ -122,11 +134,18 @@ public sealed class NameLookup
                }
                catch (SqlException ex)
                {
-                     if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                     try
                      {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                         if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                         {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                         }
+                         EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                      }
-                     EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                     catch (SecurityException)
+                     {
+                         // Without administrative rights there is no event log entry; the error is still shown.
+                     }
                      MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                }
             }

@@ -99,7 +99,7 @@ public sealed class RecordDataAccess
     /// name and key are both inputs and outputs. On a match they are overwritten with the stored
     /// values, which may differ in case or padding depending on the column collation.
     /// </summary>
-    public static bool TryGetByNameAndKey(string name, string key, ref int id, ref int code, ref bool isActive)
+    public static bool TryGetByNameAndKey(ref string name, ref string key, ref int id, ref int code, ref bool isActive)
    {
        bool found = false;
         using (SqlConnection connection = new SqlConnection(AppConfig.ConnectionString))

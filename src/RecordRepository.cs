@@ -202,9 +202,9 @@ public sealed class RecordRepository
                 command.Parameters.AddWithValue(ResourceStrings.Get(1103519039), recordId);
                 command.Parameters.AddWithValue(ResourceStrings.Get(1103513212), itemId);
                 command.Parameters.AddWithValue(ResourceStrings.Get(1103519336), enabled);
-                // Unlike InsertRecordId, the note is passed as given, so an empty note is stored
-                // as an empty string, not NULL.
-                command.Parameters.AddWithValue(ResourceStrings.Get(1103525683), note);
+                // Unlike InsertRecordId, an empty note is stored as an empty string; only a null
+                // note is stored as NULL.
+                command.Parameters.AddWithValue(ResourceStrings.Get(1103525683), (object)note ?? DBNull.Value);
                 command.Parameters.AddWithValue(ResourceStrings.Get(1103521619), userId);
                 try
                 {

@@ -3,6 +3,7 @@ using System.Data;         // PARA CONSULTAR DATOS EN DataSet
 using System.Data.SqlClient;    // PARA CONSULTAR DATOS EN SQL SERVER
 
 using System.Diagnostics;  // PARA ESCRIIBIR EN EL EVENTVIEWER
+using System.Security;
 
 using System.Windows.Forms;
 
@@ -75,16 +76,21 @@ using System.Windows.Forms;
                 catch (SqlException error)
                 {
 
-                    // CreateEventSource needs administrative rights. If it or the write fails, the
-                    // new exception escapes the catch, so the message box below is never shown.
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
-
-                    if (!existeFuenteEventos)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
-                    }
+                        bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                        if (!existeFuenteEventos)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                        }
+
+                        EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -146,14 +152,21 @@ using System.Windows.Forms;
                 }
                 catch (SqlException error)
                 {
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
-
-                    if (!existeFuenteEventos)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
-                    }
+                        bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                        if (!existeFuenteEventos)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                        }
+
+                        EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",
                         MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -192,13 +205,20 @@ using System.Windows.Forms;
                 
 				}catch(SqlException error){
 
-					bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
+                    try
+                    {
+                        bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                    if(!existeFuenteEventos){
-                        EventLog.CreateEventSource(AppConfig.EventSourceName,"NERR  LOG");
+                        if(!existeFuenteEventos){
+                            EventLog.CreateEventSource(AppConfig.EventSourceName,"NERR  LOG");
+                        }
+
+                        EventLog.WriteEntry(AppConfig.EventSourceName,error.Message,EventLogEntryType.Error);
                     }
-
-                    EventLog.WriteEntry(AppConfig.EventSourceName,error.Message,EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
 
                     MessageBox.Show("ERROR:"+error.Message,"NERR",
@@ -268,14 +288,21 @@ using System.Windows.Forms;
             }
             catch (SqlException error)
             {
-                bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
-
-                if (!existeFuenteEventos)
+                try
                 {
-                    EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
-                }
+                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                    if (!existeFuenteEventos)
+                    {
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                    }
+
+                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                }
+                catch (SecurityException)
+                {
+                    // Without administrative rights there is no event log entry; the error is still shown.
+                }
               
 
                 MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -343,14 +370,21 @@ using System.Windows.Forms;
             }
             catch (SqlException error)
             {
-                bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
-
-                if (!existeFuenteEventos)
+                try
                 {
-                    EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
-                }
+                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                    if (!existeFuenteEventos)
+                    {
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                    }
+
+                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                }
+                catch (SecurityException)
+                {
+                    // Without administrative rights there is no event log entry; the error is still shown.
+                }
 
                
 
@@ -398,14 +432,21 @@ using System.Windows.Forms;
             }
             catch (SqlException error)
             {
-                bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
-
-                if (!existeFuenteEventos)
+                try
                 {
-                    EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
-                }
+                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                    if (!existeFuenteEventos)
+                    {
+                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                    }
+
+                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                }
+                catch (SecurityException)
+                {
+                    // Without administrative rights there is no event log entry; the error is still shown.
+                }
 
 
 
@@ -451,14 +492,21 @@ using System.Windows.Forms;
                 catch (SqlException error)
                 {
 
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
-
-                    if (!existeFuenteEventos)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
-                    }
+                        bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                        if (!existeFuenteEventos)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                        }
+
+                        EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -519,14 +567,21 @@ using System.Windows.Forms;
                 }
                 catch (SqlException error)
                 {
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
-
-                    if (!existeFuenteEventos)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
-                    }
+                        bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                        if (!existeFuenteEventos)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                        }
+
+                        EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -583,14 +638,21 @@ using System.Windows.Forms;
                 }
                 catch (SqlException error)
                 {
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
-
-                    if (!existeFuenteEventos)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
-                    }
+                        bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                        if (!existeFuenteEventos)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                        }
+
+                        EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",
@@ -637,14 +699,21 @@ using System.Windows.Forms;
                 }
                 catch (SqlException error)
                 {
-                    bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
-
-                    if (!existeFuenteEventos)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
-                    }
+                        bool existeFuenteEventos = EventLog.SourceExists(AppConfig.EventSourceName);
 
-                    EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                        if (!existeFuenteEventos)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, "NERR  LOG");
+                        }
+
+                        EventLog.WriteEntry(AppConfig.EventSourceName, error.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
 
 
                     MessageBox.Show("ERROR:" + error.Message, "NERR",

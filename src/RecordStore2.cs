@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.Security;
 using System.Windows.Forms;
 using BELTERIO.Common;
 
@@ -70,12 +71,19 @@ public sealed class RecordStore2
         {
             // WriteEntry needs a registered source, so the source is created first if missing.
             // Creating a source needs rights to write the event log registration.
-            if (!EventLog.SourceExists(AppConfig.EventSourceName))
+            try
             {
-                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
-            }
+                if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                {
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
+                }
 
-            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+            }
+            catch (SecurityException)
+            {
+                // Without administrative rights there is no event log entry; the error is still shown.
+            }
             // The message is shown after logging, so the event log entry exists even while the
             // modal box is open.
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -143,12 +151,19 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.EventSourceName))
+            try
             {
-                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
-            }
+                if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                {
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
+                }
 
-            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+            }
+            catch (SecurityException)
+            {
+                // Without administrative rights there is no event log entry; the error is still shown.
+            }
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
             Success = false;
         }
@@ -207,12 +222,19 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.EventSourceName))
+            try
             {
-                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
-            }
+                if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                {
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
+                }
 
-            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+            }
+            catch (SecurityException)
+            {
+                // Without administrative rights there is no event log entry; the error is still shown.
+            }
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         finally
@@ -262,12 +284,19 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.EventSourceName))
+            try
             {
-                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
-            }
+                if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                {
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
+                }
 
-            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+            }
+            catch (SecurityException)
+            {
+                // Without administrative rights there is no event log entry; the error is still shown.
+            }
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         finally
@@ -308,12 +337,19 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.EventSourceName))
+            try
             {
-                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
-            }
+                if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                {
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
+                }
 
-            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+            }
+            catch (SecurityException)
+            {
+                // Without administrative rights there is no event log entry; the error is still shown.
+            }
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         finally
@@ -347,12 +383,19 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.EventSourceName))
+            try
             {
-                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
-            }
+                if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                {
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
+                }
 
-            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+            }
+            catch (SecurityException)
+            {
+                // Without administrative rights there is no event log entry; the error is still shown.
+            }
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
         finally
@@ -392,12 +435,19 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.EventSourceName))
+            try
             {
-                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
-            }
+                if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                {
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
+                }
 
-            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+            }
+            catch (SecurityException)
+            {
+                // Without administrative rights there is no event log entry; the error is still shown.
+            }
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
             Exists = false;
         }
@@ -435,12 +485,19 @@ public sealed class RecordStore2
         }
         catch (SqlException ex)
         {
-            if (!EventLog.SourceExists(AppConfig.EventSourceName))
+            try
             {
-                EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
-            }
+                if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                {
+                    EventLog.CreateEventSource(AppConfig.EventSourceName, SystemEventLog.EventLogName);
+                }
 
-            EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+            }
+            catch (SecurityException)
+            {
+                // Without administrative rights there is no event log entry; the error is still shown.
+            }
             MessageBox.Show(CommonErrMsgs.SQLMSG + ex.Message, CommonErrMsgs.SQLMSG001, MessageBoxButtons.OK, MessageBoxIcon.Error);
             Exists = false;
         }

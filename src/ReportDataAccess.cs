@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.Security;
 using System.Windows.Forms;
 
 /// <summary>
@@ -48,11 +49,16 @@ public sealed class ReportDataAccess
                 }
                 catch (SqlException ex)
                 {
-                    // Creating an event source needs administrative rights; without them this
-                    // throws inside the catch and escapes the method.
-                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    try
+                    {
+                        var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                     result = false;
@@ -107,9 +113,16 @@ public sealed class ReportDataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    try
+                    {
+                        var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                     result = false;
@@ -145,9 +158,16 @@ public sealed class ReportDataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    try
+                    {
+                        var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                 }
@@ -188,9 +208,16 @@ public sealed class ReportDataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    try
+                    {
+                        var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                 }
@@ -223,9 +250,16 @@ public sealed class ReportDataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var success = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    try
+                    {
+                        var success = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (success) { EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613)); }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK,
                         MessageBoxIcon.Error);
                     return false;

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Data;
 using System.Data.SqlClient;
 using System.Diagnostics;
+using System.Security;
 using System.Drawing;
 using System.Globalization;
 using System.CodeDom.Compiler;
@@ -48,11 +49,18 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     result = false;
                 }
@@ -81,11 +89,18 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -114,11 +129,18 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -153,11 +175,18 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -188,11 +217,18 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
@@ -221,11 +257,18 @@ public sealed class AuditedRecordStore
                 }
                 catch (SqlException ex)
                 {
-                    if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.Get(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.Get(1103522595) + ex.Message, ResourceStrings.Get(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Data.SqlClient; // Required for SQL connectivity
 using System.Diagnostics;
+using System.Security;
 using System.Windows.Forms;
 
 public sealed partial class License
@@ -686,7 +687,7 @@ public sealed partial class Registration
         int serverID = -1;
         int cmpID = -1;
         bool st = false;
-        bool found = RecordDataAccess.TryGetByNameAndKey(addr, dis, ref serverID, ref cmpID, ref st);
+        bool found = RecordDataAccess.TryGetByNameAndKey(ref addr, ref dis, ref serverID, ref cmpID, ref st);
         if (found)
         {
             ret = new Registration(serverID, cmpID, addr, dis, st);
@@ -830,14 +831,19 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    // Registering an event source needs administrative rights; without them this
-                    // call throws inside the catch block and the message box is not shown.
-                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (noSource)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     ret = false;
                 }
@@ -907,12 +913,19 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (noSource)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     ret = false;
                 }
@@ -944,12 +957,19 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (noSource)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -984,12 +1004,19 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (noSource)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
@@ -1015,12 +1042,19 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (noSource)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     // Returns from inside the using blocks, which still dispose the command and
                     // connection.
@@ -1052,12 +1086,19 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (noSource)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                     return false;
                 }
@@ -1088,12 +1129,19 @@ public sealed class DataAccess
                 }
                 catch (SqlException ex)
                 {
-                    var noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                    if (noSource)
+                    try
                     {
-                        EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        var noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
                     }
-                    EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
                     MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
                 }
             }
