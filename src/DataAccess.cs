@@ -1,0 +1,401 @@
+using System;
+using System.Data;
+using System.Data.SqlClient; // Required for SQL connectivity
+using System.Diagnostics;
+using System.Security;
+using System.Windows.Forms;
+
+public sealed class DataAccess
+{
+
+    public DataAccess()
+    {
+    }
+    /// <summary>
+    /// Returns false both when no row is found and after a database error; in the second case the
+    /// error is also logged and shown on screen first.
+    /// </summary>
+    public static bool LoadRecord(int serverID, ref int cmpID, ref DateTime rmDate, ref float rmCost, ref int stfID, ref bool staffOK, ref DateTime regTm, ref int byID, ref int plugHit)
+    {
+        bool ret = false;
+        // Opened inside the try block, so a failed connection is reported like any other
+        // SqlException, while the using blocks still dispose the connection and command.
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
+        {
+            using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520293), cnn))
+            {
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), (object)serverID);
+                try
+                {
+                    cnn.Open();
+                    using (SqlDataReader dr = cmdd.ExecuteReader())
+                    {
+                        bool found = dr.Read();
+                        if (found)
+                        {
+                            ret = true;
+                            // These direct casts throw InvalidCastException on a NULL column; that
+                            // exception is not a SqlException and is not caught here.
+                            cmpID = (int)dr[ResourceStrings.lz(1103521173)];
+                            rmDate = (DateTime)dr[ResourceStrings.lz(1103521157)];
+                            rmCost = Convert.ToSingle(dr[ResourceStrings.lz(1103521204)]);
+                            stfID = (int)dr[ResourceStrings.lz(1103522587)];
+                            staffOK = (bool)dr[ResourceStrings.lz(1103521189)];
+                            // A NULL date column becomes DateTime.MaxValue, so a missing date
+                            // compares later than any real one.
+                            bool noRegTime = dr[ResourceStrings.lz(1103521108)] == (object)System.DBNull.Value;
+                            if (noRegTime)
+                            {
+                                regTm = DateTime.MaxValue;
+                            }
+                            else
+                            {
+                                regTm = (DateTime)dr[ResourceStrings.lz(1103521108)];
+                            }
+                            bool noBy = dr[ResourceStrings.lz(1103521090)] == (object)System.DBNull.Value;
+                            if (noBy)
+                            {
+                                // A NULL column becomes -1, the same marker the rest of the code
+                                // uses for no id.
+                                byID = -1;
+                            }
+                            else
+                            {
+                                byID = (int)dr[ResourceStrings.lz(1103521090)];
+                            }
+                            bool noPlug = dr[ResourceStrings.lz(1103521147)] == (object)System.DBNull.Value;
+                            if (noPlug)
+                            {
+                                plugHit = -1;
+                            }
+                            else
+                            {
+                                plugHit = (int)dr[ResourceStrings.lz(1103521147)];
+                            }
+                        }
+                        else
+                        {
+                            ret = false;
+                        }
+                    }
+                }
+                catch (SqlException ex)
+                {
+                    try
+                    {
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
+                    MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    ret = false;
+                }
+            }
+        }
+        return ret;
+    }
+    /// <summary>
+    /// Same as LoadRecord, but searches by code through a different query and reads the first id
+    /// from another column.
+    /// </summary>
+    public static bool LoadRecordByCode(int serverID, ref int cmpID, ref DateTime rmDate, ref float rmCost, ref int stfID, ref bool staffOK, ref DateTime regTm, ref int byID, ref int plugHit)
+    {
+        bool ret = false;
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
+        {
+            using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521040), cnn))
+            {
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)serverID);
+                try
+                {
+                    cnn.Open();
+                    using (SqlDataReader dr = cmdd.ExecuteReader())
+                    {
+                        bool found = dr.Read();
+                        if (found)
+                        {
+                            ret = true;
+                            cmpID = (int)dr[ResourceStrings.lz(1103520992)];
+                            rmDate = (DateTime)dr[ResourceStrings.lz(1103521157)];
+                            rmCost = Convert.ToSingle(dr[ResourceStrings.lz(1103521204)]);
+                            stfID = (int)dr[ResourceStrings.lz(1103522587)];
+                            staffOK = (bool)dr[ResourceStrings.lz(1103521189)];
+                            var noRegTime = dr[ResourceStrings.lz(1103521108)] == (object)System.DBNull.Value;
+                            if (noRegTime)
+                            {
+                                regTm = DateTime.MaxValue;
+                            }
+                            else
+                            {
+                                regTm = (DateTime)dr[ResourceStrings.lz(1103521108)];
+                            }
+                            var noBy = dr[ResourceStrings.lz(1103521090)] == (object)System.DBNull.Value;
+                            if (noBy)
+                            {
+                                byID = -1;
+                            }
+                            else
+                            {
+                                byID = (int)dr[ResourceStrings.lz(1103521090)];
+                            }
+                            var noPlug = (dr[ResourceStrings.lz(1103521147)] == (object)System.DBNull.Value);
+                            if (noPlug)
+                            {
+                                plugHit = -1;
+                            }
+                            else
+                            {
+                                plugHit = (int)dr[ResourceStrings.lz(1103521147)];
+                            }
+                        }
+                        else
+                        {
+                            ret = false;
+                        }
+                    }
+                }
+                catch (SqlException ex)
+                {
+                    try
+                    {
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
+                    MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    ret = false;
+                }
+            }
+        }
+        return ret;
+    }
+    public static DataTable ListAll()
+    {
+        DataTable dt = new DataTable();
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
+        {
+            using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520913), cnn))
+            {
+                try
+                {
+                    cnn.Open();
+                    using (var dr = cmdd.ExecuteReader())
+                    {
+                        // An empty result leaves the DataTable with no rows and no columns, and a
+                        // database error gives the same empty table, so callers cannot tell the
+                        // two apart.
+                        bool hasRows = dr.HasRows;
+                        if (hasRows)
+                        {
+                            dt.Load(dr);
+                        }
+                    }
+                }
+                catch (SqlException ex)
+                {
+                    try
+                    {
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
+                    MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }
+            }
+        }
+        return dt;
+    }
+    public static int InsertRecord(int serverID, DateTime rmDate, float rmCost, int stfID)
+    {
+        int r = -1;
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
+        {
+
+            using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520856), cnn))
+            {
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)serverID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), (object)rmDate);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), (object)rmCost);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), (object)stfID);
+                try
+                {
+                    cnn.Open();
+                    // ExecuteScalar returns null when no row comes back, and DBNull when the value
+                    // is NULL; DBNull becomes an empty string, which fails TryParse, so both cases
+                    // return -1.
+                    object result = cmdd.ExecuteScalar();
+                    int value = 0;
+                    var parsed = result != null && int.TryParse(result.ToString(), out value);
+                    if (parsed)
+                    {
+                        r = value;
+                    }
+                }
+                catch (SqlException ex)
+                {
+                    try
+                    {
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
+                    MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }
+            }
+        }
+        return r;
+    }
+    public static bool UpdateRecord(int serverID, int cmpID, DateTime rmDate, float rmCost, int stfID)
+    {
+        int n = 0;
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
+        {
+            using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521612), cnn))
+            {
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521433), (object)serverID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)cmpID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), (object)rmDate);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), (object)rmCost);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), (object)stfID);
+                try
+                {
+                    cnn.Open();
+                    n = cmdd.ExecuteNonQuery();
+                }
+                catch (SqlException ex)
+                {
+                    try
+                    {
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
+                    MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    // Returns from inside the using blocks, which still dispose the command and
+                    // connection.
+                    return false;
+                }
+            }
+        }
+        // True only when at least one row changed; updating a row that does not exist returns
+        // false without an error.
+        return n > 0;
+    }
+    public static bool UpdateStatus(int serverID, int cmpID, int staffID)
+    {
+        int n = 0;
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
+        {
+            using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521456), cnn))
+            {
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), (object)serverID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526343), (object)cmpID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526399), (object)staffID);
+                // The time stamp is taken from this machine's local clock, not from the database
+                // server.
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526291), (object)DateTime.Now);
+                try
+                {
+                    cnn.Open();
+                    n = cmdd.ExecuteNonQuery();
+                }
+                catch (SqlException ex)
+                {
+                    try
+                    {
+                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
+                    MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    return false;
+                }
+            }
+        }
+        return n > 0;
+    }
+    public static bool RecordExists(int serverID)
+    {
+        bool ret = false;
+        using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
+        {
+            using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103526272), cnn))
+            {
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)serverID);
+                try
+                {
+                    cnn.Open();
+                    object result = cmdd.ExecuteScalar();
+                    var hasResult = result != null;
+                    if (hasResult)
+                    {
+                        // Convert.ToBoolean accepts a bit or numeric value, where any non-zero
+                        // count gives true; a DBNull result throws InvalidCastException, which is
+                        // not caught here.
+                        ret = Convert.ToBoolean(result);
+                    }
+                }
+                catch (SqlException ex)
+                {
+                    try
+                    {
+                        var noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
+                        if (noSource)
+                        {
+                            EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
+                        }
+                        EventLog.WriteEntry(AppConfig.EventSourceName, ex.Message, EventLogEntryType.Error);
+                    }
+                    catch (SecurityException)
+                    {
+                        // Without administrative rights there is no event log entry; the error is still shown.
+                    }
+                    MessageBox.Show(ResourceStrings.lz(1103522595) + ex.Message, ResourceStrings.lz(1103522480), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                }
+            }
+        }
+        return ret;
+    }
+}

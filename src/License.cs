@@ -1,0 +1,542 @@
+using System;
+using System.Data;
+
+public sealed partial class License
+{
+    public enum LicenseKind
+    {
+        Standard,
+        Renewed,
+        Upgraded,
+        Transferred
+    }
+
+    public enum LicenseState
+    {
+        New,
+        Saved
+    }
+
+    public Record2 Region;
+
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private int serial;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private int duration;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private int regionId;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private int tierId;
+    public ItemSettings Policy;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private System.DateTime issued;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private System.DateTime expires;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private string holder;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private float score;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private bool active;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private License.LicenseKind kind;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private Ticket signature;
+    [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
+    private int attempts;
+    public License.LicenseState State = License.LicenseState.New;
+
+    public License()
+    {
+        SetSerial(-1);
+        SetDuration(-1);
+        SetRegionId(-1);
+        SetTierId(-1);
+        SetIssued(DateTime.Now);
+        SetExpires(DateTime.Now);
+        SetHolder(string.Empty);
+        SetScore(0F);
+        SetActive(true);
+        SetKind(LicenseKind.Standard);
+        SetAttempts(-1);
+
+        State = LicenseState.New;
+    }
+    public License(int serverID, int cmpID, int brachID, int rmID, DateTime rmDate, DateTime regTm, string rmNme, float rmCost, bool staffOK, LicenseKind rmSts, int plgHit)
+    {
+        SetSerial(serverID);
+        SetDuration(cmpID);
+        SetRegionId(brachID);
+        SetTierId(rmID);
+        SetIssued(rmDate);
+        SetExpires(regTm);
+        SetHolder(rmNme);
+        SetScore(rmCost);
+        SetActive(staffOK);
+        SetKind(rmSts);
+        SetAttempts(plgHit);
+
+        Region = Record2.FindByCode(RegionId());
+        Policy = ItemSettings.LoadItemById(TierId());
+        SetSignature(Ticket.LoadByOwner(this.Serial()));
+        State = LicenseState.Saved;
+    }
+    public void SetSerial(int serverID)
+    {
+        serial = serverID;
+    }
+    public int Serial()
+    {
+        return serial;
+    }
+    public void SetDuration(int cmpID)
+    {
+        duration = cmpID;
+    }
+    public int Duration()
+    {
+        return duration;
+    }
+    public void SetRegionId(int brachID)
+    {
+        regionId = brachID;
+    }
+    public int RegionId()
+    {
+        return regionId;
+    }
+    public void SetTierId(int rmID)
+    {
+        tierId = rmID;
+    }
+    /// <summary>
+    /// LoadRecordsFor, CheckCode and LookupCode rely on the -1 returned by LicenseStore.ir when
+    /// nothing matches; CheckCode is true for any other value.
+    /// </summary>
+    public int TierId()
+    {
+        return tierId;
+    }
+    public void SetIssued(DateTime rmDate)
+    {
+        issued = rmDate;
+    }
+    public DateTime Issued()
+    {
+        return issued;
+    }
+    public void SetExpires(DateTime regTm)
+    {
+        expires = regTm;
+    }
+    public DateTime Expires()
+    {
+        return expires;
+    }
+    public void SetHolder(string rmNme)
+    {
+        holder = rmNme;
+    }
+    public string Holder()
+    {
+        return holder;
+    }
+    public void SetScore(float rmCost)
+    {
+        score = rmCost;
+    }
+    public float Score()
+    {
+        return score;
+    }
+    public void SetActive(bool staffOK)
+    {
+        active = staffOK;
+    }
+    public bool IsActive()
+    {
+        return active;
+    }
+    public void SetKind(License.LicenseKind rmSts)
+    {
+        kind = rmSts;
+    }
+    public License.LicenseKind Kind()
+    {
+        return kind;
+    }
+    public string KindLabel()
+    {
+        string ret = GetKindName(Kind());
+        return ret;
+    }
+    public void SetSignature(Ticket plgHit)
+    {
+        signature = plgHit;
+    }
+    public Ticket Signature()
+    {
+        return signature;
+    }
+    public void SetAttempts(int plgHit)
+    {
+        attempts = plgHit;
+    }
+    public int Attempts()
+    {
+        return attempts;
+    }
+    public bool IsSerialValid()
+    {
+        bool ret = Ticket.Exists(this.Serial());
+        return ret;
+    }
+    private bool Insert()
+    {
+        this.SetSerial(LicenseStore.ir(Duration(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts()));
+        // The store call returns the new key, or -1 when the insert failed; a failed insert leaves
+        // Serial at -1, so State stays New and the next Save tries another insert.
+        bool ret = this.Serial() != -1;
+        return ret;
+    }
+    private bool Update()
+    {
+        // Duration is passed ahead of Serial here, unlike Insert; this argument order has to match
+        // the LicenseStore.ir overload that updates a row.
+        bool ret = LicenseStore.ir(Duration(), this.Serial(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts());
+        return ret;
+    }
+    public static License Load(int serverID)
+    {
+        License ret;
+        int cmpID = -1;
+        int brachID = -1;
+        int rmID = -1;
+        DateTime rmDate = DateTime.Now;
+        DateTime regTm = DateTime.Now;
+        string rmNme = string.Empty;
+        float rmCost = 0F;
+        bool staffOK = true;
+        int plgHit = 1;
+        byte rm = 1;
+
+        // The locals above are only defaults for the ref arguments; when no row is found they are
+        // thrown away and null is returned.
+        bool found = LicenseStore.ir(serverID, ref cmpID, ref brachID, ref rmID, ref rmDate, ref regTm, ref rmNme, ref rmCost, ref staffOK, ref rm, ref plgHit);
+        if (found)
+        {
+            // This constructor also loads Region, Policy and Signature and marks the object Saved,
+            // so a later Save updates this row and never inserts a second one.
+            ret = new License(serverID, cmpID, brachID, rmID, rmDate, regTm, rmNme, rmCost, staffOK, (License.LicenseKind)rm, plgHit);
+        }
+        else
+        {
+            ret = null;
+        }
+        return ret;
+    }
+    public static DataTable LoadAll()
+    {
+        DataTable ret = LicenseStore.ir();
+        return ret;
+    }
+    public bool Save()
+    {
+        License.LicenseState current;
+        var assignTmp = State;
+        current = assignTmp;
+        bool tmp_ret;
+        // New inserts and becomes Saved only on success; Saved updates in place; any other state
+        // is refused with false and nothing is written.
+        switch (current)
+        {
+            case LicenseState.New:
+                bool tmp_0 = Insert();
+                if (tmp_0)
+                {
+                    State = LicenseState.Saved;
+                    tmp_ret = true;
+                }
+                else
+                {
+                    tmp_ret = false;
+                }
+                break;
+            case LicenseState.Saved:
+                tmp_ret = Update();
+                break;
+            default:
+                tmp_ret = false;
+                break;
+        }
+        return tmp_ret;
+    }
+    public static bool CheckCode(int serverID, int cmpID)
+    {
+        // LookupCode gives -1 when no match exists, so any other returned value, zero included,
+        // counts as found.
+        bool ret = LookupCode(serverID, cmpID) != -1;
+        return ret;
+    }
+    public static int LookupCode(int serverID, int cmpID)
+    {
+        int ret = LicenseStore.ir(serverID, cmpID);
+        return ret;
+    }
+    public static DataTable LoadRecordsFor(int serverID)
+    {
+        DataTable ret = LicenseStore.ir(serverID);
+        return ret;
+    }
+    public bool HasExpired()
+    {
+        // Compared against local time, so an expiry equal to the current instant is not yet
+        // expired.
+        bool ret = Expires() < DateTime.Now;
+        return ret;
+    }
+    public bool Refresh()
+    {
+        bool ret = LicenseStore.ro(this.Serial());
+        return ret;
+    }
+    /// <summary>
+    /// Unknown kinds fall back to the same label as Standard, so a value added to LicenseKind
+    /// without a case here shows as Standard.
+    /// </summary>
+    public static string GetKindName(License.LicenseKind toRooSt)
+    {
+        License.LicenseKind current;
+        var assignTmp = toRooSt;
+        current = assignTmp;
+        string tmp_ret;
+        switch (current)
+        {
+            case LicenseKind.Standard:
+                tmp_ret = ResourceStrings.lz(1103522283);
+                break;
+            case LicenseKind.Renewed:
+                tmp_ret = ResourceStrings.lz(1103522202);
+                break;
+            case LicenseKind.Upgraded:
+                tmp_ret = ResourceStrings.lz(1103522190);
+                break;
+            case LicenseKind.Transferred:
+                tmp_ret = ResourceStrings.lz(1103522208);
+                break;
+            default:
+                tmp_ret = ResourceStrings.lz(1103522283);
+                break;
+        }
+        return tmp_ret;
+    }
+    /// <summary>
+    /// Creates a payment ticket tied to this licence's serial; the serial must already be saved,
+    /// because a new licence still has -1 here.
+    /// </summary>
+    public int MeasureScore(float rmCost, int stfID)
+    {
+        Ticket ticket = new Ticket();
+
+        ticket.SetOwnerId(this.Serial());
+        ticket.SetCreatedAt(DateTime.Now);
+
+        // Convert.ToSingle on a float returns the same value unchanged.
+        ticket.SetAmount(System.Convert.ToSingle(rmCost));
+
+        ticket.SetRank(stfID);
+        bool failed = !ticket.Advance();
+        int tmp_ret;
+        if (failed)
+        {
+            // -1 signals that the ticket could not be advanced; callers cannot tell this apart
+            // from a real record id of -1.
+            tmp_ret = -1;
+        }
+        else
+        {
+            tmp_ret = ticket.GetRecordId();
+        }
+        return tmp_ret;
+    }
+    /// <summary>
+    /// Needs Region and Signature, which only the loading constructor fills in; on a licence built
+    /// with the empty constructor both are null and this throws.
+    /// </summary>
+    public bool CheckSignature(int toupSTfID, ref int res)
+    {
+        ProcessRecord record = new ProcessRecord();
+
+        record.SetPageCode(Region.GetGroup());
+
+        record.SetCreatedOn(DateTime.Now);
+
+        // Category 5 is used both for the record and for the RecordItem whose ratio sets its
+        // weight; the two must stay the same.
+        record.SetCategoryCode(5);
+
+        record.SetStatus(ProcessRecord.PageStatus.Closed);
+
+        record.SetModifiedOn(DateTime.Now);
+
+        record.SetWeight(RecordItem.TryLoad(5).GetRatio());
+
+        record.SetPriority(toupSTfID);
+        bool failed = !record.AdvancePhase();
+        bool tmp_ret;
+        if (failed)
+        {
+            // res gets the process record id even when CheckLimit then fails, so a caller may see
+            // a valid id together with a false result.
+            res = -1;
+            tmp_ret = false;
+        }
+        else
+        {
+            res = record.GetRecordId();
+            tmp_ret = Signature().CheckLimit(toupSTfID, record.GetRecordId());
+        }
+        return tmp_ret;
+    }
+    /// <summary>
+    /// Renewal writes a completed process record first and only then saves the new licence; if that
+    /// save fails the process record is kept with no licence pointing at it.
+    /// </summary>
+    public License Renew(string payrefID, int stfid)
+    {
+        License ret;
+        ProcessRecord record = new ProcessRecord();
+
+        record.SetPageCode(Region.GetGroup());
+
+        record.SetCreatedOn(DateTime.Now);
+
+        // Category 2 must match the RecordItem loaded for the weight below.
+        record.SetCategoryCode(2);
+
+        record.SetStatus(ProcessRecord.PageStatus.Closed);
+
+        record.SetModifiedOn(DateTime.Now);
+
+        record.SetWeight(RecordItem.TryLoad(2).GetRatio());
+
+        record.SetPriority(stfid);
+        bool failed = !record.AdvancePhase();
+        if (failed)
+        {
+            ret = null;
+        }
+        else
+        {
+            License renewed = new License();
+            // The new licence keeps the id of the process record in its Duration field; this ties
+            // the licence to the record that produced it.
+            renewed.SetDuration(record.GetRecordId());
+
+            renewed.SetRegionId(RegionId());
+            renewed.SetTierId(TierId());
+            renewed.SetIssued(DateTime.Now);
+
+            // GetMaxLevel is read as a number of whole years; for example 3 on 10 March gives an
+            // expiry of 10 March three years later, at the same time of day.
+            int tm = Policy.GetMaxLevel();
+            renewed.SetExpires(DateTime.Now.AddYears(tm));
+
+            // The payment reference is stored as the holder of the renewed licence, in place of
+            // the old holder.
+            renewed.SetHolder(payrefID);
+
+            renewed.SetScore(Policy.GetRate());
+
+            renewed.SetActive(true);
+
+            renewed.SetKind(LicenseKind.Renewed);
+
+            // The staff id is stored in the Attempts field of the new licence.
+            renewed.SetAttempts(stfid);
+            bool notSaved = !renewed.Save();
+            if (notSaved)
+            {
+                ret = null;
+            }
+            else
+            {
+                // The original licence is refreshed in the store only after the new one has saved;
+                // its return value is ignored, so a failed refresh still returns the renewed
+                // licence.
+                Refresh();
+                ret = renewed;
+            }
+        }
+        return ret;
+    }
+    /// <summary>
+    /// The new kind decides the category: Upgraded gives 4 and every other kind gives 3,
+    /// Transferred included.
+    /// </summary>
+    public License Upgrade(License.LicenseKind toupRooMovSt, int staffID)
+    {
+        ProcessRecord record = new ProcessRecord();
+
+        record.SetPageCode(Region.GetGroup());
+
+        record.SetCreatedOn(DateTime.Now);
+
+        int tmp = toupRooMovSt == LicenseKind.Upgraded ? 4 : 3;
+        record.SetCategoryCode(tmp);
+
+        record.SetStatus(ProcessRecord.PageStatus.Closed);
+
+        record.SetModifiedOn(DateTime.Now);
+
+        // Reads the category back from the record, so the weight always follows whichever of 3 or
+        // 4 was chosen.
+        record.SetWeight(RecordItem.TryLoad(record.GetCategoryCode()).GetRatio());
+
+        record.SetPriority(staffID);
+
+        License tmp_ret;
+        bool failed = !record.AdvancePhase();
+        License result;
+        if (failed)
+        {
+            result = null;
+        }
+        else
+        {
+            tmp_ret = new License();
+
+            tmp_ret.SetDuration(record.GetRecordId());
+
+            tmp_ret.SetRegionId(RegionId());
+            tmp_ret.SetTierId(TierId());
+            tmp_ret.SetIssued(DateTime.Now);
+
+            // Unlike Renew, an upgrade keeps the current holder and expiry date and resets the
+            // score to zero.
+            tmp_ret.SetExpires(Expires());
+            tmp_ret.SetHolder(Holder());
+            tmp_ret.SetScore(0.0F);
+
+            tmp_ret.SetActive(true);
+
+            tmp_ret.SetKind(toupRooMovSt);
+
+            tmp_ret.SetAttempts(staffID);
+
+            bool notSaved = !tmp_ret.Save();
+            License ret;
+            if (notSaved)
+            {
+                ret = null;
+            }
+            else
+            {
+                Refresh();
+                ret = tmp_ret;
+            }
+            result = ret;
+        }
+        return result;
+    }
+}
