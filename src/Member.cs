@@ -88,7 +88,7 @@ public sealed class Member
     /// vloží nový záznam do databáze a převezme jeho ID
     /// </summary>
     /// <returns>true, pokud bylo ID záznamu přiděleno, jinak false</returns>
-    private bool fnSelect2_0()
+    private bool Insert()
     {
         // A -1 result from the insert keeps the object in EmptyObject, so Advance can retry the
         // insert.
@@ -101,7 +101,7 @@ public sealed class Member
     /// upraví existující záznam v databázi
     /// </summary>
     /// <returns>true, pokud se úprava povedla, jinak false</returns>
-    private bool fnSelect2_1()
+    private bool Update()
     {
         bool bResult = RecordRepository.ModifyRecord(GetAccountId(), GetGroupId(), IsVerified(), GetLabel(), GetBalance());
         return bResult;
@@ -179,7 +179,7 @@ public sealed class Member
         switch (state)
         {
             case MemberState.EmptyObject:
-                if (fnSelect2_0())
+                if (Insert())
                 {
                     state = MemberState.All_except_PK;
                     bResult = true;
@@ -190,7 +190,7 @@ public sealed class Member
                 }
                 break;
             case MemberState.All_except_PK:
-                bResult = fnSelect2_1();
+                bResult = Update();
                 break;
             default:
                 bResult = false; break;

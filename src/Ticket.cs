@@ -145,7 +145,7 @@ public sealed class Ticket
     /// vloží nový záznam do databáze a převezme jeho ID
     /// </summary>
     /// <returns>true, pokud bylo ID záznamu přiděleno, jinak false</returns>
-    private bool fnSelect2_0()
+    private bool Insert()
     {
         // The returned ID replaces the -1 placeholder; -1 from the insert keeps the object
         // unsaved.
@@ -158,7 +158,7 @@ public sealed class Ticket
     /// upraví existující záznam v databázi
     /// </summary>
     /// <returns>true, pokud se úprava povedla, jinak false</returns>
-    private bool fnSelect2_1()
+    private bool Update()
     {
         // Only owner, time, weight and rank are written here; validity, pairing and zone are not
         // part of the update.
@@ -242,7 +242,7 @@ public sealed class Ticket
         switch (state)
         {
             case TicketState.EmptyObject:
-                if (fnSelect2_0())
+                if (Insert())
                 {
                     state = TicketState.All_except_PK;
                     bResult = true;
@@ -253,7 +253,7 @@ public sealed class Ticket
                 }
                 break;
             case TicketState.All_except_PK:
-                bResult = fnSelect2_1();
+                bResult = Update();
                 break;
             default:
                 bResult = false; break; 
