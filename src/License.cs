@@ -110,7 +110,7 @@ public sealed partial class License
         tierId = rmID;
     }
     /// <summary>
-    /// LoadRecordsFor, CheckCode and LookupCode rely on the -1 returned by LicenseStore.ir when
+    /// LoadRecordsFor, CheckCode and LookupCode rely on the -1 returned by LicenseStore.FindSerial when
     /// nothing matches; CheckCode is true for any other value.
     /// </summary>
     public int TierId()
@@ -193,7 +193,7 @@ public sealed partial class License
     }
     private bool Insert()
     {
-        this.SetSerial(LicenseStore.ir(Duration(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts()));
+        this.SetSerial(LicenseStore.Insert(Duration(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts()));
         // The store call returns the new key, or -1 when the insert failed; a failed insert leaves
         // Serial at -1, so State stays New and the next Save tries another insert.
         bool ret = this.Serial() != -1;
@@ -201,9 +201,9 @@ public sealed partial class License
     }
     private bool Update()
     {
-        // Duration is passed ahead of Serial here, unlike Insert; this argument order has to match
-        // the LicenseStore.ir overload that updates a row.
-        bool ret = LicenseStore.ir(Duration(), this.Serial(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts());
+        // Duration is passed ahead of Serial here, unlike Insert, in the order LicenseStore.Update
+        // takes them.
+        bool ret = LicenseStore.Update(Duration(), this.Serial(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts());
         return ret;
     }
     public static License Load(int serverID)
@@ -222,7 +222,7 @@ public sealed partial class License
 
         // The locals above are only defaults for the ref arguments; when no row is found they are
         // thrown away and null is returned.
-        bool found = LicenseStore.ir(serverID, ref cmpID, ref brachID, ref rmID, ref rmDate, ref regTm, ref rmNme, ref rmCost, ref staffOK, ref rm, ref plgHit);
+        bool found = LicenseStore.TryLoad(serverID, ref cmpID, ref brachID, ref rmID, ref rmDate, ref regTm, ref rmNme, ref rmCost, ref staffOK, ref rm, ref plgHit);
         if (found)
         {
             // This constructor also loads Region, Policy and Signature and marks the object Saved,
@@ -237,7 +237,7 @@ public sealed partial class License
     }
     public static DataTable LoadAll()
     {
-        DataTable ret = LicenseStore.ir();
+        DataTable ret = LicenseStore.LoadAll();
         return ret;
     }
     public bool Save()
@@ -280,12 +280,12 @@ public sealed partial class License
     }
     public static int LookupCode(int serverID, int cmpID)
     {
-        int ret = LicenseStore.ir(serverID, cmpID);
+        int ret = LicenseStore.FindSerial(serverID, cmpID);
         return ret;
     }
     public static DataTable LoadRecordsFor(int serverID)
     {
-        DataTable ret = LicenseStore.ir(serverID);
+        DataTable ret = LicenseStore.LoadForRegion(serverID);
         return ret;
     }
     public bool HasExpired()
@@ -297,7 +297,7 @@ public sealed partial class License
     }
     public bool Refresh()
     {
-        bool ret = LicenseStore.ro(this.Serial());
+        bool ret = LicenseStore.Deactivate(this.Serial());
         return ret;
     }
     /// <summary>

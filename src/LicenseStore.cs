@@ -14,53 +14,53 @@ public sealed class LicenseStore
     /// <summary>
     /// Inserts a licence and returns its new serial, or -1 when the insert fails.
     /// </summary>
-    public static int ir(int cmpID, int brachID, int rmID, DateTime rmDate, DateTime regTm, string rmNme, float rmCost, bool staffOK, byte rmSts, int plgHit)
+    public static int Insert(int duration, int regionId, int tierId, DateTime issued, DateTime expires, string holder, float score, bool active, byte kind, int attempts)
     {
-        SqlCommand cmdd = Command("INSERT INTO License (Duration, RegionId, TierId, Issued, Expires, Holder, Score, Active, Kind, Attempts) VALUES (@Duration, @RegionId, @TierId, @Issued, @Expires, @Holder, @Score, @Active, @Kind, @Attempts);SELECT SCOPE_IDENTITY()");
-        AddValues(cmdd, cmpID, brachID, rmID, rmDate, regTm, rmNme, rmCost, staffOK, rmSts, plgHit);
-        return Scalar(cmdd);
+        SqlCommand command = Command("INSERT INTO License (Duration, RegionId, TierId, Issued, Expires, Holder, Score, Active, Kind, Attempts) VALUES (@Duration, @RegionId, @TierId, @Issued, @Expires, @Holder, @Score, @Active, @Kind, @Attempts);SELECT SCOPE_IDENTITY()");
+        AddValues(command, duration, regionId, tierId, issued, expires, holder, score, active, kind, attempts);
+        return Scalar(command);
     }
 
     /// <summary>
     /// Updates the licence of this serial; true only when a row changed.
     /// </summary>
-    public static bool ir(int cmpID, int serverID, int brachID, int rmID, DateTime rmDate, DateTime regTm, string rmNme, float rmCost, bool staffOK, byte rmSts, int plgHit)
+    public static bool Update(int duration, int serial, int regionId, int tierId, DateTime issued, DateTime expires, string holder, float score, bool active, byte kind, int attempts)
     {
-        SqlCommand cmdd = Command("UPDATE License SET Duration = @Duration, RegionId = @RegionId, TierId = @TierId, Issued = @Issued, Expires = @Expires, Holder = @Holder, Score = @Score, Active = @Active, Kind = @Kind, Attempts = @Attempts WHERE Serial = @Serial");
-        cmdd.Parameters.AddWithValue("@Serial", (object)serverID);
-        AddValues(cmdd, cmpID, brachID, rmID, rmDate, regTm, rmNme, rmCost, staffOK, rmSts, plgHit);
-        return NonQuery(cmdd);
+        SqlCommand command = Command("UPDATE License SET Duration = @Duration, RegionId = @RegionId, TierId = @TierId, Issued = @Issued, Expires = @Expires, Holder = @Holder, Score = @Score, Active = @Active, Kind = @Kind, Attempts = @Attempts WHERE Serial = @Serial");
+        command.Parameters.AddWithValue("@Serial", serial);
+        AddValues(command, duration, regionId, tierId, issued, expires, holder, score, active, kind, attempts);
+        return NonQuery(command);
     }
 
     /// <summary>
     /// Reads one licence; the ref arguments are written only when it is found.
     /// </summary>
-    public static bool ir(int serverID, ref int cmpID, ref int brachID, ref int rmID, ref DateTime rmDate, ref DateTime regTm, ref string rmNme, ref float rmCost, ref bool staffOK, ref byte rmSts, ref int plgHit)
+    public static bool TryLoad(int serial, ref int duration, ref int regionId, ref int tierId, ref DateTime issued, ref DateTime expires, ref string holder, ref float score, ref bool active, ref byte kind, ref int attempts)
     {
         bool ret = false;
-        SqlCommand cmdd = Command("SELECT Duration, RegionId, TierId, Issued, Expires, Holder, Score, Active, Kind, Attempts FROM License WHERE Serial = @Serial");
-        cmdd.Parameters.AddWithValue("@Serial", (object)serverID);
-        using (cmdd.Connection)
-        using (cmdd)
+        SqlCommand command = Command("SELECT Duration, RegionId, TierId, Issued, Expires, Holder, Score, Active, Kind, Attempts FROM License WHERE Serial = @Serial");
+        command.Parameters.AddWithValue("@Serial", serial);
+        using (command.Connection)
+        using (command)
         {
             try
             {
-                cmdd.Connection.Open();
-                using (SqlDataReader dr = cmdd.ExecuteReader())
+                command.Connection.Open();
+                using (SqlDataReader reader = command.ExecuteReader())
                 {
-                    if (dr.Read())
+                    if (reader.Read())
                     {
                         ret = true;
-                        cmpID = (int)dr["Duration"];
-                        brachID = (int)dr["RegionId"];
-                        rmID = (int)dr["TierId"];
-                        rmDate = (DateTime)dr["Issued"];
-                        regTm = (DateTime)dr["Expires"];
-                        rmNme = (string)dr["Holder"];
-                        rmCost = Convert.ToSingle(dr["Score"]);
-                        staffOK = (bool)dr["Active"];
-                        rmSts = (byte)dr["Kind"];
-                        plgHit = (int)dr["Attempts"];
+                        duration = (int)reader["Duration"];
+                        regionId = (int)reader["RegionId"];
+                        tierId = (int)reader["TierId"];
+                        issued = (DateTime)reader["Issued"];
+                        expires = (DateTime)reader["Expires"];
+                        holder = (string)reader["Holder"];
+                        score = Convert.ToSingle(reader["Score"]);
+                        active = (bool)reader["Active"];
+                        kind = (byte)reader["Kind"];
+                        attempts = (int)reader["Attempts"];
                     }
                 }
             }
@@ -72,7 +72,7 @@ public sealed class LicenseStore
         return ret;
     }
 
-    public static DataTable ir()
+    public static DataTable LoadAll()
     {
         return Table(Command("SELECT * FROM License"));
     }
@@ -80,33 +80,33 @@ public sealed class LicenseStore
     /// <summary>
     /// The licences of a region (RegionId).
     /// </summary>
-    public static DataTable ir(int brachID)
+    public static DataTable LoadForRegion(int regionId)
     {
-        SqlCommand cmdd = Command("SELECT * FROM License WHERE RegionId = @RegionId");
-        cmdd.Parameters.AddWithValue("@RegionId", (object)brachID);
-        return Table(cmdd);
+        SqlCommand command = Command("SELECT * FROM License WHERE RegionId = @RegionId");
+        command.Parameters.AddWithValue("@RegionId", regionId);
+        return Table(command);
     }
 
     /// <summary>
     /// The serial of the licence whose Duration is a process record of this page code and whose
     /// TierId is this group, or -1 when there is none.
     /// </summary>
-    public static int ir(int pageCode, int rmID)
+    public static int FindSerial(int pageCode, int tierId)
     {
-        SqlCommand cmdd = Command("SELECT l.Serial FROM License l INNER JOIN Scores s ON s.identificador = l.Duration WHERE s.idusuario = @PageCode AND l.TierId = @TierId");
-        cmdd.Parameters.AddWithValue("@PageCode", (object)pageCode);
-        cmdd.Parameters.AddWithValue("@TierId", (object)rmID);
-        return Scalar(cmdd);
+        SqlCommand command = Command("SELECT l.Serial FROM License l INNER JOIN Scores s ON s.identificador = l.Duration WHERE s.idusuario = @PageCode AND l.TierId = @TierId");
+        command.Parameters.AddWithValue("@PageCode", pageCode);
+        command.Parameters.AddWithValue("@TierId", tierId);
+        return Scalar(command);
     }
 
     /// <summary>
     /// Marks the licence inactive once its successor is saved; true when a row changed.
     /// </summary>
-    public static bool ro(int serverID)
+    public static bool Deactivate(int serial)
     {
-        SqlCommand cmdd = Command("UPDATE License SET Active = 0 WHERE Serial = @Serial");
-        cmdd.Parameters.AddWithValue("@Serial", (object)serverID);
-        return NonQuery(cmdd);
+        SqlCommand command = Command("UPDATE License SET Active = 0 WHERE Serial = @Serial");
+        command.Parameters.AddWithValue("@Serial", serial);
+        return NonQuery(command);
     }
 
     private static SqlCommand Command(string sql)
@@ -114,33 +114,33 @@ public sealed class LicenseStore
         return new SqlCommand(sql, new SqlConnection(AppConfig.ConnectionString));
     }
 
-    private static void AddValues(SqlCommand cmdd, int cmpID, int brachID, int rmID, DateTime rmDate, DateTime regTm, string rmNme, float rmCost, bool staffOK, byte rmSts, int plgHit)
+    private static void AddValues(SqlCommand command, int duration, int regionId, int tierId, DateTime issued, DateTime expires, string holder, float score, bool active, byte kind, int attempts)
     {
-        cmdd.Parameters.AddWithValue("@Duration", (object)cmpID);
-        cmdd.Parameters.AddWithValue("@RegionId", (object)brachID);
-        cmdd.Parameters.AddWithValue("@TierId", (object)rmID);
-        cmdd.Parameters.AddWithValue("@Issued", (object)rmDate);
-        cmdd.Parameters.AddWithValue("@Expires", (object)regTm);
-        cmdd.Parameters.AddWithValue("@Holder", (object)rmNme);
-        cmdd.Parameters.AddWithValue("@Score", (object)rmCost);
-        cmdd.Parameters.AddWithValue("@Active", (object)staffOK);
-        cmdd.Parameters.AddWithValue("@Kind", (object)rmSts);
-        cmdd.Parameters.AddWithValue("@Attempts", (object)plgHit);
+        command.Parameters.AddWithValue("@Duration", duration);
+        command.Parameters.AddWithValue("@RegionId", regionId);
+        command.Parameters.AddWithValue("@TierId", tierId);
+        command.Parameters.AddWithValue("@Issued", issued);
+        command.Parameters.AddWithValue("@Expires", expires);
+        command.Parameters.AddWithValue("@Holder", holder);
+        command.Parameters.AddWithValue("@Score", score);
+        command.Parameters.AddWithValue("@Active", active);
+        command.Parameters.AddWithValue("@Kind", kind);
+        command.Parameters.AddWithValue("@Attempts", attempts);
     }
 
     /// <summary>
     /// The first column of the first row as an int, or -1 when there is none or the command fails.
     /// </summary>
-    private static int Scalar(SqlCommand cmdd)
+    private static int Scalar(SqlCommand command)
     {
         int r = -1;
-        using (cmdd.Connection)
-        using (cmdd)
+        using (command.Connection)
+        using (command)
         {
             try
             {
-                cmdd.Connection.Open();
-                object result = cmdd.ExecuteScalar();
+                command.Connection.Open();
+                object result = command.ExecuteScalar();
                 int value = 0;
                 if (result != null && int.TryParse(result.ToString(), out value))
                 {
@@ -158,16 +158,16 @@ public sealed class LicenseStore
     /// <summary>
     /// True only when at least one row changed; false for no row or a failed command.
     /// </summary>
-    private static bool NonQuery(SqlCommand cmdd)
+    private static bool NonQuery(SqlCommand command)
     {
         int n = 0;
-        using (cmdd.Connection)
-        using (cmdd)
+        using (command.Connection)
+        using (command)
         {
             try
             {
-                cmdd.Connection.Open();
-                n = cmdd.ExecuteNonQuery();
+                command.Connection.Open();
+                n = command.ExecuteNonQuery();
             }
             catch (SqlException ex)
             {
@@ -180,20 +180,20 @@ public sealed class LicenseStore
     /// <summary>
     /// An empty table with no columns both when no rows match and when the command fails.
     /// </summary>
-    private static DataTable Table(SqlCommand cmdd)
+    private static DataTable Table(SqlCommand command)
     {
-        DataTable dt = new DataTable();
-        using (cmdd.Connection)
-        using (cmdd)
+        DataTable table = new DataTable();
+        using (command.Connection)
+        using (command)
         {
             try
             {
-                cmdd.Connection.Open();
-                using (var dr = cmdd.ExecuteReader())
+                command.Connection.Open();
+                using (var reader = command.ExecuteReader())
                 {
-                    if (dr.HasRows)
+                    if (reader.HasRows)
                     {
-                        dt.Load(dr);
+                        table.Load(reader);
                     }
                 }
             }
@@ -202,7 +202,7 @@ public sealed class LicenseStore
                 Report(ex);
             }
         }
-        return dt;
+        return table;
     }
 
     private static void Report(SqlException ex)
