@@ -15,7 +15,7 @@ public sealed class DataAccess
     /// Returns false both when no row is found and after a database error; in the second case the
     /// error is also logged and shown on screen first.
     /// </summary>
-    public static bool LoadRecord(int serverID, ref int cmpID, ref DateTime rmDate, ref float rmCost, ref int stfID, ref bool staffOK, ref DateTime regTm, ref int byID, ref int plugHit)
+    public static bool LoadRecord(int id, ref int ownerId, ref DateTime createdAt, ref float amount, ref int rank, ref bool active, ref DateTime expiresAt, ref int retryCount, ref int priority)
     {
         bool ret = false;
         // Opened inside the try block, so a failed connection is reported like any other
@@ -24,7 +24,7 @@ public sealed class DataAccess
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520293), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), (object)serverID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), (object)id);
                 try
                 {
                     cnn.Open();
@@ -36,41 +36,41 @@ public sealed class DataAccess
                             ret = true;
                             // These direct casts throw InvalidCastException on a NULL column; that
                             // exception is not a SqlException and is not caught here.
-                            cmpID = (int)dr[ResourceStrings.lz(1103521173)];
-                            rmDate = (DateTime)dr[ResourceStrings.lz(1103521157)];
-                            rmCost = Convert.ToSingle(dr[ResourceStrings.lz(1103521204)]);
-                            stfID = (int)dr[ResourceStrings.lz(1103522587)];
-                            staffOK = (bool)dr[ResourceStrings.lz(1103521189)];
+                            ownerId = (int)dr[ResourceStrings.lz(1103521173)];
+                            createdAt = (DateTime)dr[ResourceStrings.lz(1103521157)];
+                            amount = Convert.ToSingle(dr[ResourceStrings.lz(1103521204)]);
+                            rank = (int)dr[ResourceStrings.lz(1103522587)];
+                            active = (bool)dr[ResourceStrings.lz(1103521189)];
                             // A NULL date column becomes DateTime.MaxValue, so a missing date
                             // compares later than any real one.
                             bool noRegTime = dr[ResourceStrings.lz(1103521108)] == (object)System.DBNull.Value;
                             if (noRegTime)
                             {
-                                regTm = DateTime.MaxValue;
+                                expiresAt = DateTime.MaxValue;
                             }
                             else
                             {
-                                regTm = (DateTime)dr[ResourceStrings.lz(1103521108)];
+                                expiresAt = (DateTime)dr[ResourceStrings.lz(1103521108)];
                             }
                             bool noBy = dr[ResourceStrings.lz(1103521090)] == (object)System.DBNull.Value;
                             if (noBy)
                             {
                                 // A NULL column becomes -1, the same marker the rest of the code
                                 // uses for no id.
-                                byID = -1;
+                                retryCount = -1;
                             }
                             else
                             {
-                                byID = (int)dr[ResourceStrings.lz(1103521090)];
+                                retryCount = (int)dr[ResourceStrings.lz(1103521090)];
                             }
                             bool noPlug = dr[ResourceStrings.lz(1103521147)] == (object)System.DBNull.Value;
                             if (noPlug)
                             {
-                                plugHit = -1;
+                                priority = -1;
                             }
                             else
                             {
-                                plugHit = (int)dr[ResourceStrings.lz(1103521147)];
+                                priority = (int)dr[ResourceStrings.lz(1103521147)];
                             }
                         }
                         else
@@ -105,14 +105,14 @@ public sealed class DataAccess
     /// Same as LoadRecord, but searches by code through a different query and reads the first id
     /// from another column.
     /// </summary>
-    public static bool LoadRecordByCode(int serverID, ref int cmpID, ref DateTime rmDate, ref float rmCost, ref int stfID, ref bool staffOK, ref DateTime regTm, ref int byID, ref int plugHit)
+    public static bool LoadRecordByCode(int ownerId, ref int id, ref DateTime createdAt, ref float amount, ref int rank, ref bool active, ref DateTime expiresAt, ref int retryCount, ref int priority)
     {
         bool ret = false;
         using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521040), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)serverID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)ownerId);
                 try
                 {
                     cnn.Open();
@@ -122,37 +122,37 @@ public sealed class DataAccess
                         if (found)
                         {
                             ret = true;
-                            cmpID = (int)dr[ResourceStrings.lz(1103520992)];
-                            rmDate = (DateTime)dr[ResourceStrings.lz(1103521157)];
-                            rmCost = Convert.ToSingle(dr[ResourceStrings.lz(1103521204)]);
-                            stfID = (int)dr[ResourceStrings.lz(1103522587)];
-                            staffOK = (bool)dr[ResourceStrings.lz(1103521189)];
+                            id = (int)dr[ResourceStrings.lz(1103520992)];
+                            createdAt = (DateTime)dr[ResourceStrings.lz(1103521157)];
+                            amount = Convert.ToSingle(dr[ResourceStrings.lz(1103521204)]);
+                            rank = (int)dr[ResourceStrings.lz(1103522587)];
+                            active = (bool)dr[ResourceStrings.lz(1103521189)];
                             var noRegTime = dr[ResourceStrings.lz(1103521108)] == (object)System.DBNull.Value;
                             if (noRegTime)
                             {
-                                regTm = DateTime.MaxValue;
+                                expiresAt = DateTime.MaxValue;
                             }
                             else
                             {
-                                regTm = (DateTime)dr[ResourceStrings.lz(1103521108)];
+                                expiresAt = (DateTime)dr[ResourceStrings.lz(1103521108)];
                             }
                             var noBy = dr[ResourceStrings.lz(1103521090)] == (object)System.DBNull.Value;
                             if (noBy)
                             {
-                                byID = -1;
+                                retryCount = -1;
                             }
                             else
                             {
-                                byID = (int)dr[ResourceStrings.lz(1103521090)];
+                                retryCount = (int)dr[ResourceStrings.lz(1103521090)];
                             }
                             var noPlug = (dr[ResourceStrings.lz(1103521147)] == (object)System.DBNull.Value);
                             if (noPlug)
                             {
-                                plugHit = -1;
+                                priority = -1;
                             }
                             else
                             {
-                                plugHit = (int)dr[ResourceStrings.lz(1103521147)];
+                                priority = (int)dr[ResourceStrings.lz(1103521147)];
                             }
                         }
                         else
@@ -226,7 +226,7 @@ public sealed class DataAccess
         }
         return dt;
     }
-    public static int InsertRecord(int serverID, DateTime rmDate, float rmCost, int stfID)
+    public static int InsertRecord(int ownerId, DateTime createdAt, float amount, int rank)
     {
         int r = -1;
         using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
@@ -234,10 +234,10 @@ public sealed class DataAccess
 
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520856), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)serverID);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), (object)rmDate);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), (object)rmCost);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), (object)stfID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)ownerId);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), (object)createdAt);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), (object)amount);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), (object)rank);
                 try
                 {
                     cnn.Open();
@@ -273,18 +273,18 @@ public sealed class DataAccess
         }
         return r;
     }
-    public static bool UpdateRecord(int serverID, int cmpID, DateTime rmDate, float rmCost, int stfID)
+    public static bool UpdateRecord(int id, int ownerId, DateTime createdAt, float amount, int rank)
     {
         int n = 0;
         using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521612), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521433), (object)serverID);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)cmpID);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), (object)rmDate);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), (object)rmCost);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), (object)stfID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521433), (object)id);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)ownerId);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), (object)createdAt);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), (object)amount);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), (object)rank);
                 try
                 {
                     cnn.Open();
@@ -316,16 +316,16 @@ public sealed class DataAccess
         // false without an error.
         return n > 0;
     }
-    public static bool UpdateStatus(int serverID, int cmpID, int staffID)
+    public static bool UpdateStatus(int id, int staffID, int recordId)
     {
         int n = 0;
         using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521456), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), (object)serverID);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526343), (object)cmpID);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526399), (object)staffID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), (object)id);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526343), (object)staffID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526399), (object)recordId);
                 // The time stamp is taken from this machine's local clock, not from the database
                 // server.
                 cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526291), (object)DateTime.Now);
@@ -356,14 +356,14 @@ public sealed class DataAccess
         }
         return n > 0;
     }
-    public static bool RecordExists(int serverID)
+    public static bool RecordExists(int id)
     {
         bool ret = false;
         using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103526272), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)serverID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)id);
                 try
                 {
                     cnn.Open();

@@ -62,52 +62,52 @@ public sealed partial class License
 
         State = LicenseState.New;
     }
-    public License(int serverID, int cmpID, int brachID, int rmID, DateTime rmDate, DateTime regTm, string rmNme, float rmCost, bool staffOK, LicenseKind rmSts, int plgHit)
+    public License(int serial, int duration, int regionId, int tierId, DateTime issued, DateTime expires, string holder, float score, bool active, LicenseKind kind, int attempts)
     {
-        SetSerial(serverID);
-        SetDuration(cmpID);
-        SetRegionId(brachID);
-        SetTierId(rmID);
-        SetIssued(rmDate);
-        SetExpires(regTm);
-        SetHolder(rmNme);
-        SetScore(rmCost);
-        SetActive(staffOK);
-        SetKind(rmSts);
-        SetAttempts(plgHit);
+        SetSerial(serial);
+        SetDuration(duration);
+        SetRegionId(regionId);
+        SetTierId(tierId);
+        SetIssued(issued);
+        SetExpires(expires);
+        SetHolder(holder);
+        SetScore(score);
+        SetActive(active);
+        SetKind(kind);
+        SetAttempts(attempts);
 
         Region = Record2.FindByCode(RegionId());
         Policy = ItemSettings.LoadItemById(TierId());
         SetSignature(Ticket.LoadByOwner(this.Serial()));
         State = LicenseState.Saved;
     }
-    public void SetSerial(int serverID)
+    public void SetSerial(int value)
     {
-        serial = serverID;
+        serial = value;
     }
     public int Serial()
     {
         return serial;
     }
-    public void SetDuration(int cmpID)
+    public void SetDuration(int value)
     {
-        duration = cmpID;
+        duration = value;
     }
     public int Duration()
     {
         return duration;
     }
-    public void SetRegionId(int brachID)
+    public void SetRegionId(int value)
     {
-        regionId = brachID;
+        regionId = value;
     }
     public int RegionId()
     {
         return regionId;
     }
-    public void SetTierId(int rmID)
+    public void SetTierId(int value)
     {
-        tierId = rmID;
+        tierId = value;
     }
     /// <summary>
     /// LoadRecordsFor, CheckCode and LookupCode rely on the -1 returned by LicenseStore.FindSerial when
@@ -117,49 +117,49 @@ public sealed partial class License
     {
         return tierId;
     }
-    public void SetIssued(DateTime rmDate)
+    public void SetIssued(DateTime value)
     {
-        issued = rmDate;
+        issued = value;
     }
     public DateTime Issued()
     {
         return issued;
     }
-    public void SetExpires(DateTime regTm)
+    public void SetExpires(DateTime value)
     {
-        expires = regTm;
+        expires = value;
     }
     public DateTime Expires()
     {
         return expires;
     }
-    public void SetHolder(string rmNme)
+    public void SetHolder(string value)
     {
-        holder = rmNme;
+        holder = value;
     }
     public string Holder()
     {
         return holder;
     }
-    public void SetScore(float rmCost)
+    public void SetScore(float value)
     {
-        score = rmCost;
+        score = value;
     }
     public float Score()
     {
         return score;
     }
-    public void SetActive(bool staffOK)
+    public void SetActive(bool value)
     {
-        active = staffOK;
+        active = value;
     }
     public bool IsActive()
     {
         return active;
     }
-    public void SetKind(License.LicenseKind rmSts)
+    public void SetKind(License.LicenseKind value)
     {
-        kind = rmSts;
+        kind = value;
     }
     public License.LicenseKind Kind()
     {
@@ -170,17 +170,17 @@ public sealed partial class License
         string ret = GetKindName(Kind());
         return ret;
     }
-    public void SetSignature(Ticket plgHit)
+    public void SetSignature(Ticket value)
     {
-        signature = plgHit;
+        signature = value;
     }
     public Ticket Signature()
     {
         return signature;
     }
-    public void SetAttempts(int plgHit)
+    public void SetAttempts(int value)
     {
-        attempts = plgHit;
+        attempts = value;
     }
     public int Attempts()
     {
@@ -206,28 +206,28 @@ public sealed partial class License
         bool ret = LicenseStore.Update(Duration(), this.Serial(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts());
         return ret;
     }
-    public static License Load(int serverID)
+    public static License Load(int serial)
     {
         License ret;
-        int cmpID = -1;
-        int brachID = -1;
-        int rmID = -1;
-        DateTime rmDate = DateTime.Now;
-        DateTime regTm = DateTime.Now;
-        string rmNme = string.Empty;
-        float rmCost = 0F;
-        bool staffOK = true;
-        int plgHit = 1;
-        byte rm = 1;
+        int duration = -1;
+        int regionId = -1;
+        int tierId = -1;
+        DateTime issued = DateTime.Now;
+        DateTime expires = DateTime.Now;
+        string holder = string.Empty;
+        float score = 0F;
+        bool active = true;
+        int attempts = 1;
+        byte kind = 1;
 
         // The locals above are only defaults for the ref arguments; when no row is found they are
         // thrown away and null is returned.
-        bool found = LicenseStore.TryLoad(serverID, ref cmpID, ref brachID, ref rmID, ref rmDate, ref regTm, ref rmNme, ref rmCost, ref staffOK, ref rm, ref plgHit);
+        bool found = LicenseStore.TryLoad(serial, ref duration, ref regionId, ref tierId, ref issued, ref expires, ref holder, ref score, ref active, ref kind, ref attempts);
         if (found)
         {
             // This constructor also loads Region, Policy and Signature and marks the object Saved,
             // so a later Save updates this row and never inserts a second one.
-            ret = new License(serverID, cmpID, brachID, rmID, rmDate, regTm, rmNme, rmCost, staffOK, (License.LicenseKind)rm, plgHit);
+            ret = new License(serial, duration, regionId, tierId, issued, expires, holder, score, active, (License.LicenseKind)kind, attempts);
         }
         else
         {
@@ -271,21 +271,21 @@ public sealed partial class License
         }
         return tmp_ret;
     }
-    public static bool CheckCode(int serverID, int cmpID)
+    public static bool CheckCode(int pageCode, int tierId)
     {
         // LookupCode gives -1 when no match exists, so any other returned value, zero included,
         // counts as found.
-        bool ret = LookupCode(serverID, cmpID) != -1;
+        bool ret = LookupCode(pageCode, tierId) != -1;
         return ret;
     }
-    public static int LookupCode(int serverID, int cmpID)
+    public static int LookupCode(int pageCode, int tierId)
     {
-        int ret = LicenseStore.FindSerial(serverID, cmpID);
+        int ret = LicenseStore.FindSerial(pageCode, tierId);
         return ret;
     }
-    public static DataTable LoadRecordsFor(int serverID)
+    public static DataTable LoadRecordsFor(int regionId)
     {
-        DataTable ret = LicenseStore.LoadForRegion(serverID);
+        DataTable ret = LicenseStore.LoadForRegion(regionId);
         return ret;
     }
     public bool HasExpired()
@@ -304,10 +304,10 @@ public sealed partial class License
     /// Unknown kinds fall back to the same label as Standard, so a value added to LicenseKind
     /// without a case here shows as Standard.
     /// </summary>
-    public static string GetKindName(License.LicenseKind toRooSt)
+    public static string GetKindName(License.LicenseKind kind)
     {
         License.LicenseKind current;
-        var assignTmp = toRooSt;
+        var assignTmp = kind;
         current = assignTmp;
         string tmp_ret;
         switch (current)
@@ -334,7 +334,7 @@ public sealed partial class License
     /// Creates a payment ticket tied to this licence's serial; the serial must already be saved,
     /// because a new licence still has -1 here.
     /// </summary>
-    public int MeasureScore(float rmCost, int stfID)
+    public int MeasureScore(float amount, int staffID)
     {
         Ticket ticket = new Ticket();
 
@@ -342,9 +342,9 @@ public sealed partial class License
         ticket.SetCreatedAt(DateTime.Now);
 
         // Convert.ToSingle on a float returns the same value unchanged.
-        ticket.SetAmount(System.Convert.ToSingle(rmCost));
+        ticket.SetAmount(System.Convert.ToSingle(amount));
 
-        ticket.SetRank(stfID);
+        ticket.SetRank(staffID);
         bool failed = !ticket.Advance();
         int tmp_ret;
         if (failed)
@@ -363,7 +363,7 @@ public sealed partial class License
     /// Needs Region and Signature, which only the loading constructor fills in; on a licence built
     /// with the empty constructor both are null and this throws.
     /// </summary>
-    public bool CheckSignature(int toupSTfID, ref int res)
+    public bool CheckSignature(int staffID, ref int res)
     {
         ProcessRecord record = new ProcessRecord();
 
@@ -381,7 +381,7 @@ public sealed partial class License
 
         record.SetWeight(RecordItem.TryLoad(5).GetRatio());
 
-        record.SetPriority(toupSTfID);
+        record.SetPriority(staffID);
         bool failed = !record.AdvancePhase();
         bool tmp_ret;
         if (failed)
@@ -394,7 +394,7 @@ public sealed partial class License
         else
         {
             res = record.GetRecordId();
-            tmp_ret = Signature().CheckLimit(toupSTfID, record.GetRecordId());
+            tmp_ret = Signature().CheckLimit(staffID, record.GetRecordId());
         }
         return tmp_ret;
     }
@@ -402,7 +402,7 @@ public sealed partial class License
     /// Renewal writes a completed process record first and only then saves the new licence; if that
     /// save fails the process record is kept with no licence pointing at it.
     /// </summary>
-    public License Renew(string payrefID, int stfid)
+    public License Renew(string payrefID, int staffID)
     {
         License ret;
         ProcessRecord record = new ProcessRecord();
@@ -420,7 +420,7 @@ public sealed partial class License
 
         record.SetWeight(RecordItem.TryLoad(2).GetRatio());
 
-        record.SetPriority(stfid);
+        record.SetPriority(staffID);
         bool failed = !record.AdvancePhase();
         if (failed)
         {
@@ -439,8 +439,8 @@ public sealed partial class License
 
             // GetMaxLevel is read as a number of whole years; for example 3 on 10 March gives an
             // expiry of 10 March three years later, at the same time of day.
-            int tm = Policy.GetMaxLevel();
-            renewed.SetExpires(DateTime.Now.AddYears(tm));
+            int years = Policy.GetMaxLevel();
+            renewed.SetExpires(DateTime.Now.AddYears(years));
 
             // The payment reference is stored as the holder of the renewed licence, in place of
             // the old holder.
@@ -453,7 +453,7 @@ public sealed partial class License
             renewed.SetKind(LicenseKind.Renewed);
 
             // The staff id is stored in the Attempts field of the new licence.
-            renewed.SetAttempts(stfid);
+            renewed.SetAttempts(staffID);
             bool notSaved = !renewed.Save();
             if (notSaved)
             {
@@ -474,7 +474,7 @@ public sealed partial class License
     /// The new kind decides the category: Upgraded gives 4 and every other kind gives 3,
     /// Transferred included.
     /// </summary>
-    public License Upgrade(License.LicenseKind toupRooMovSt, int staffID)
+    public License Upgrade(License.LicenseKind kind, int staffID)
     {
         ProcessRecord record = new ProcessRecord();
 
@@ -482,7 +482,7 @@ public sealed partial class License
 
         record.SetCreatedOn(DateTime.Now);
 
-        int tmp = toupRooMovSt == LicenseKind.Upgraded ? 4 : 3;
+        int tmp = kind == LicenseKind.Upgraded ? 4 : 3;
         record.SetCategoryCode(tmp);
 
         record.SetStatus(ProcessRecord.PageStatus.Closed);
@@ -520,7 +520,7 @@ public sealed partial class License
 
             tmp_ret.SetActive(true);
 
-            tmp_ret.SetKind(toupRooMovSt);
+            tmp_ret.SetKind(kind);
 
             tmp_ret.SetAttempts(staffID);
 

@@ -33,51 +33,51 @@ public sealed partial class Registration
     /// Private constructor, used only by the loaders below, which marks the object Saved so that
     /// Advance updates it.
     /// </summary>
-    private Registration(int serverID, int cmpID, string addr, string dis, bool st)
+    private Registration(int number, int group, string title, string description, bool enabled)
     {
-        SetNumber(serverID);
-        SetGroup(cmpID);
-        Profile = Formatter.ForCode(cmpID);
-        SetTitle(addr);
-        SetDescription(dis);
-        SetEnabled(st);
+        SetNumber(number);
+        SetGroup(group);
+        Profile = Formatter.ForCode(group);
+        SetTitle(title);
+        SetDescription(description);
+        SetEnabled(enabled);
         Stage = RegistrationStage.Saved;
     }
-    public void SetNumber(int serverID)
+    public void SetNumber(int value)
     {
-        number = serverID;
+        number = value;
     }
     public int Number()
     {
         return number;
     }
-    public void SetGroup(int cmpID)
+    public void SetGroup(int value)
     {
-        group = cmpID;
+        group = value;
     }
     public int Group()
     {
         return group;
     }
-    public void SetTitle(string addr)
+    public void SetTitle(string value)
     {
-        title = addr;
+        title = value;
     }
     public string Title()
     {
         return title;
     }
-    public void SetDescription(string dis)
+    public void SetDescription(string value)
     {
-        description = dis;
+        description = value;
     }
     public string Description()
     {
         return description;
     }
-    public void SetEnabled(bool st)
+    public void SetEnabled(bool value)
     {
-        enabled = st;
+        enabled = value;
     }
     public bool IsEnabled()
     {
@@ -96,18 +96,18 @@ public sealed partial class Registration
         bool ret = RecordDataAccess.UpdateRecord(this.Number(), Group(), Title(), Description(), IsEnabled());
         return ret;
     }
-    public static Registration LoadByNumber(int serverID)
+    public static Registration LoadByNumber(int number)
     {
         Registration ret;
-        int cmpID = -1;
-        string addr = string.Empty;
-        string dis = string.Empty;
-        bool st = false;
+        int group = -1;
+        string title = string.Empty;
+        string description = string.Empty;
+        bool enabled = false;
         // The defaults are used only when no row exists; in that case null is returned.
-        bool found = RecordDataAccess.TryGetById(serverID, ref cmpID, ref addr, ref dis, ref st);
+        bool found = RecordDataAccess.TryGetById(number, ref group, ref title, ref description, ref enabled);
         if (found)
         {
-            ret = new Registration(serverID, cmpID, addr, dis, st);
+            ret = new Registration(number, group, title, description, enabled);
         }
         else
         {
@@ -115,17 +115,17 @@ public sealed partial class Registration
         }
         return ret;
     }
-    public static Registration LoadByCode(int cmpID)
+    public static Registration LoadByCode(int group)
     {
-        int serverID = -1;
+        int number = -1;
         Registration ret;
-        string addr = string.Empty;
-        string dis = string.Empty;
-        bool st = false;
-        bool found = RecordDataAccess.TryGetByCode(cmpID, ref serverID, ref addr, ref dis, ref st);
+        string title = string.Empty;
+        string description = string.Empty;
+        bool enabled = false;
+        bool found = RecordDataAccess.TryGetByCode(group, ref number, ref title, ref description, ref enabled);
         if (found)
         {
-            ret = new Registration(serverID, cmpID, addr, dis, st);
+            ret = new Registration(number, group, title, description, enabled);
         }
         else
         {
@@ -137,16 +137,16 @@ public sealed partial class Registration
     /// Despite its name this only looks up an existing row by title and description and returns
     /// null when there is none; nothing is inserted.
     /// </summary>
-    public static Registration Create(string addr, string dis)
+    public static Registration Create(string title, string description)
     {
         Registration ret;
-        int serverID = -1;
-        int cmpID = -1;
-        bool st = false;
-        bool found = RecordDataAccess.TryGetByNameAndKey(ref addr, ref dis, ref serverID, ref cmpID, ref st);
+        int number = -1;
+        int group = -1;
+        bool enabled = false;
+        bool found = RecordDataAccess.TryGetByNameAndKey(ref title, ref description, ref number, ref group, ref enabled);
         if (found)
         {
-            ret = new Registration(serverID, cmpID, addr, dis, st);
+            ret = new Registration(number, group, title, description, enabled);
         }
         else
         {
@@ -190,24 +190,24 @@ public sealed partial class Registration
         DataTable ret = RecordDataAccess.GetAllRecords();
         return ret;
     }
-    public static bool DeleteByNumber(int serverID)
+    public static bool DeleteByNumber(int number)
     {
-        bool ret = RecordDataAccess.DeleteById(serverID);
+        bool ret = RecordDataAccess.DeleteById(number);
         return ret;
     }
-    public static bool HasGroup(int cmpID)
+    public static bool HasGroup(int group)
     {
-        bool ret = RecordDataAccess.ContainsId(cmpID);
+        bool ret = RecordDataAccess.ContainsId(group);
         return ret;
     }
-    public static bool ExistsByTitle(string addr)
+    public static bool ExistsByTitle(string title)
     {
-        bool ret = RecordDataAccess.ContainsName(addr);
+        bool ret = RecordDataAccess.ContainsName(title);
         return ret;
     }
-    public static bool Exists(int cmpID)
+    public static bool Exists(int group)
     {
-        bool ret = RecordDataAccess.ContainsIdLogged(cmpID);
+        bool ret = RecordDataAccess.ContainsIdLogged(group);
         return ret;
     }
 }
