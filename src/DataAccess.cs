@@ -24,14 +24,13 @@ public sealed class DataAccess
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520293), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), (object)id);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), id);
                 try
                 {
                     cnn.Open();
                     using (SqlDataReader dr = cmdd.ExecuteReader())
                     {
-                        bool found = dr.Read();
-                        if (found)
+                        if (dr.Read())
                         {
                             ret = true;
                             // These direct casts throw InvalidCastException on a NULL column; that
@@ -43,8 +42,7 @@ public sealed class DataAccess
                             active = (bool)dr[ResourceStrings.lz(1103521189)];
                             // A NULL date column becomes DateTime.MaxValue, so a missing date
                             // compares later than any real one.
-                            bool noRegTime = dr[ResourceStrings.lz(1103521108)] == (object)System.DBNull.Value;
-                            if (noRegTime)
+                            if (dr[ResourceStrings.lz(1103521108)] == DBNull.Value)
                             {
                                 expiresAt = DateTime.MaxValue;
                             }
@@ -52,8 +50,7 @@ public sealed class DataAccess
                             {
                                 expiresAt = (DateTime)dr[ResourceStrings.lz(1103521108)];
                             }
-                            bool noBy = dr[ResourceStrings.lz(1103521090)] == (object)System.DBNull.Value;
-                            if (noBy)
+                            if (dr[ResourceStrings.lz(1103521090)] == DBNull.Value)
                             {
                                 // A NULL column becomes -1, the same marker the rest of the code
                                 // uses for no id.
@@ -63,8 +60,7 @@ public sealed class DataAccess
                             {
                                 retryCount = (int)dr[ResourceStrings.lz(1103521090)];
                             }
-                            bool noPlug = dr[ResourceStrings.lz(1103521147)] == (object)System.DBNull.Value;
-                            if (noPlug)
+                            if (dr[ResourceStrings.lz(1103521147)] == DBNull.Value)
                             {
                                 priority = -1;
                             }
@@ -83,8 +79,7 @@ public sealed class DataAccess
                 {
                     try
                     {
-                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                        if (noSource)
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
                         {
                             EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                         }
@@ -112,14 +107,13 @@ public sealed class DataAccess
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521040), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)ownerId);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), ownerId);
                 try
                 {
                     cnn.Open();
                     using (SqlDataReader dr = cmdd.ExecuteReader())
                     {
-                        bool found = dr.Read();
-                        if (found)
+                        if (dr.Read())
                         {
                             ret = true;
                             id = (int)dr[ResourceStrings.lz(1103520992)];
@@ -127,8 +121,7 @@ public sealed class DataAccess
                             amount = Convert.ToSingle(dr[ResourceStrings.lz(1103521204)]);
                             rank = (int)dr[ResourceStrings.lz(1103522587)];
                             active = (bool)dr[ResourceStrings.lz(1103521189)];
-                            var noRegTime = dr[ResourceStrings.lz(1103521108)] == (object)System.DBNull.Value;
-                            if (noRegTime)
+                            if (dr[ResourceStrings.lz(1103521108)] == DBNull.Value)
                             {
                                 expiresAt = DateTime.MaxValue;
                             }
@@ -136,8 +129,7 @@ public sealed class DataAccess
                             {
                                 expiresAt = (DateTime)dr[ResourceStrings.lz(1103521108)];
                             }
-                            var noBy = dr[ResourceStrings.lz(1103521090)] == (object)System.DBNull.Value;
-                            if (noBy)
+                            if (dr[ResourceStrings.lz(1103521090)] == DBNull.Value)
                             {
                                 retryCount = -1;
                             }
@@ -145,8 +137,7 @@ public sealed class DataAccess
                             {
                                 retryCount = (int)dr[ResourceStrings.lz(1103521090)];
                             }
-                            var noPlug = (dr[ResourceStrings.lz(1103521147)] == (object)System.DBNull.Value);
-                            if (noPlug)
+                            if (dr[ResourceStrings.lz(1103521147)] == DBNull.Value)
                             {
                                 priority = -1;
                             }
@@ -165,8 +156,7 @@ public sealed class DataAccess
                 {
                     try
                     {
-                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                        if (noSource)
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
                         {
                             EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                         }
@@ -198,8 +188,7 @@ public sealed class DataAccess
                         // An empty result leaves the DataTable with no rows and no columns, and a
                         // database error gives the same empty table, so callers cannot tell the
                         // two apart.
-                        bool hasRows = dr.HasRows;
-                        if (hasRows)
+                        if (dr.HasRows)
                         {
                             dt.Load(dr);
                         }
@@ -209,8 +198,7 @@ public sealed class DataAccess
                 {
                     try
                     {
-                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                        if (noSource)
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
                         {
                             EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                         }
@@ -234,10 +222,10 @@ public sealed class DataAccess
 
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103520856), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)ownerId);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), (object)createdAt);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), (object)amount);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), (object)rank);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), ownerId);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), createdAt);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), amount);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), rank);
                 try
                 {
                     cnn.Open();
@@ -246,8 +234,7 @@ public sealed class DataAccess
                     // return -1.
                     object result = cmdd.ExecuteScalar();
                     int value = 0;
-                    var parsed = result != null && int.TryParse(result.ToString(), out value);
-                    if (parsed)
+                    if (result != null && int.TryParse(result.ToString(), out value))
                     {
                         r = value;
                     }
@@ -256,8 +243,7 @@ public sealed class DataAccess
                 {
                     try
                     {
-                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                        if (noSource)
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
                         {
                             EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                         }
@@ -280,11 +266,11 @@ public sealed class DataAccess
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521612), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521433), (object)id);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)ownerId);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), (object)createdAt);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), (object)amount);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), (object)rank);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521433), id);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), ownerId);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521717), createdAt);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521699), amount);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521619), rank);
                 try
                 {
                     cnn.Open();
@@ -294,8 +280,7 @@ public sealed class DataAccess
                 {
                     try
                     {
-                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                        if (noSource)
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
                         {
                             EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                         }
@@ -323,12 +308,12 @@ public sealed class DataAccess
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103521456), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), (object)id);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526343), (object)staffID);
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526399), (object)recordId);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521253), id);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526343), staffID);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526399), recordId);
                 // The time stamp is taken from this machine's local clock, not from the database
                 // server.
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526291), (object)DateTime.Now);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103526291), DateTime.Now);
                 try
                 {
                     cnn.Open();
@@ -338,8 +323,7 @@ public sealed class DataAccess
                 {
                     try
                     {
-                        bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                        if (noSource)
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
                         {
                             EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                         }
@@ -363,13 +347,12 @@ public sealed class DataAccess
         {
             using (SqlCommand cmdd = new SqlCommand(ResourceStrings.lz(1103526272), cnn))
             {
-                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), (object)id);
+                cmdd.Parameters.AddWithValue(ResourceStrings.lz(1103521009), id);
                 try
                 {
                     cnn.Open();
                     object result = cmdd.ExecuteScalar();
-                    var hasResult = result != null;
-                    if (hasResult)
+                    if (result != null)
                     {
                         // Convert.ToBoolean accepts a bit or numeric value, where any non-zero
                         // count gives true; a DBNull result throws InvalidCastException, which is
@@ -381,8 +364,7 @@ public sealed class DataAccess
                 {
                     try
                     {
-                        var noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-                        if (noSource)
+                        if (!EventLog.SourceExists(AppConfig.EventSourceName))
                         {
                             EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
                         }

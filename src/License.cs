@@ -167,8 +167,7 @@ public sealed partial class License
     }
     public string KindLabel()
     {
-        string ret = GetKindName(Kind());
-        return ret;
+        return GetKindName(Kind());
     }
     public void SetSignature(Ticket value)
     {
@@ -188,23 +187,20 @@ public sealed partial class License
     }
     public bool IsSerialValid()
     {
-        bool ret = Ticket.Exists(this.Serial());
-        return ret;
+        return Ticket.Exists(Serial());
     }
     private bool Insert()
     {
         this.SetSerial(LicenseStore.Insert(Duration(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts()));
         // The store call returns the new key, or -1 when the insert failed; a failed insert leaves
         // Serial at -1, so State stays New and the next Save tries another insert.
-        bool ret = this.Serial() != -1;
-        return ret;
+        return Serial() != -1;
     }
     private bool Update()
     {
         // Duration is passed ahead of Serial here, unlike Insert, in the order LicenseStore.Update
         // takes them.
-        bool ret = LicenseStore.Update(Duration(), this.Serial(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts());
-        return ret;
+        return LicenseStore.Update(Duration(), Serial(), RegionId(), TierId(), Issued(), Expires(), Holder(), Score(), IsActive(), (byte)Kind(), Attempts());
     }
     public static License Load(int serial)
     {
@@ -237,68 +233,58 @@ public sealed partial class License
     }
     public static DataTable LoadAll()
     {
-        DataTable ret = LicenseStore.LoadAll();
-        return ret;
+        return LicenseStore.LoadAll();
     }
     public bool Save()
     {
-        License.LicenseState current;
-        var assignTmp = State;
-        current = assignTmp;
-        bool tmp_ret;
+        bool result;
         // New inserts and becomes Saved only on success; Saved updates in place; any other state
         // is refused with false and nothing is written.
-        switch (current)
+        switch (State)
         {
             case LicenseState.New:
-                bool tmp_0 = Insert();
-                if (tmp_0)
+                if (Insert())
                 {
                     State = LicenseState.Saved;
-                    tmp_ret = true;
+                    result = true;
                 }
                 else
                 {
-                    tmp_ret = false;
+                    result = false;
                 }
                 break;
             case LicenseState.Saved:
-                tmp_ret = Update();
+                result = Update();
                 break;
             default:
-                tmp_ret = false;
+                result = false;
                 break;
         }
-        return tmp_ret;
+        return result;
     }
     public static bool CheckCode(int pageCode, int tierId)
     {
         // LookupCode gives -1 when no match exists, so any other returned value, zero included,
         // counts as found.
-        bool ret = LookupCode(pageCode, tierId) != -1;
-        return ret;
+        return LookupCode(pageCode, tierId) != -1;
     }
     public static int LookupCode(int pageCode, int tierId)
     {
-        int ret = LicenseStore.FindSerial(pageCode, tierId);
-        return ret;
+        return LicenseStore.FindSerial(pageCode, tierId);
     }
     public static DataTable LoadRecordsFor(int regionId)
     {
-        DataTable ret = LicenseStore.LoadForRegion(regionId);
-        return ret;
+        return LicenseStore.LoadForRegion(regionId);
     }
     public bool HasExpired()
     {
         // Compared against local time, so an expiry equal to the current instant is not yet
         // expired.
-        bool ret = Expires() < DateTime.Now;
-        return ret;
+        return Expires() < DateTime.Now;
     }
     public bool Refresh()
     {
-        bool ret = LicenseStore.Deactivate(this.Serial());
-        return ret;
+        return LicenseStore.Deactivate(Serial());
     }
     /// <summary>
     /// Unknown kinds fall back to the same label as Standard, so a value added to LicenseKind
@@ -306,29 +292,26 @@ public sealed partial class License
     /// </summary>
     public static string GetKindName(License.LicenseKind kind)
     {
-        License.LicenseKind current;
-        var assignTmp = kind;
-        current = assignTmp;
-        string tmp_ret;
-        switch (current)
+        string result;
+        switch (kind)
         {
             case LicenseKind.Standard:
-                tmp_ret = ResourceStrings.lz(1103522283);
+                result = ResourceStrings.lz(1103522283);
                 break;
             case LicenseKind.Renewed:
-                tmp_ret = ResourceStrings.lz(1103522202);
+                result = ResourceStrings.lz(1103522202);
                 break;
             case LicenseKind.Upgraded:
-                tmp_ret = ResourceStrings.lz(1103522190);
+                result = ResourceStrings.lz(1103522190);
                 break;
             case LicenseKind.Transferred:
-                tmp_ret = ResourceStrings.lz(1103522208);
+                result = ResourceStrings.lz(1103522208);
                 break;
             default:
-                tmp_ret = ResourceStrings.lz(1103522283);
+                result = ResourceStrings.lz(1103522283);
                 break;
         }
-        return tmp_ret;
+        return result;
     }
     /// <summary>
     /// Creates a payment ticket tied to this licence's serial; the serial must already be saved,
@@ -341,23 +324,21 @@ public sealed partial class License
         ticket.SetOwnerId(this.Serial());
         ticket.SetCreatedAt(DateTime.Now);
 
-        // Convert.ToSingle on a float returns the same value unchanged.
-        ticket.SetAmount(System.Convert.ToSingle(amount));
+        ticket.SetAmount(amount);
 
         ticket.SetRank(staffID);
-        bool failed = !ticket.Advance();
-        int tmp_ret;
-        if (failed)
+        int result;
+        if (!ticket.Advance())
         {
             // -1 signals that the ticket could not be advanced; callers cannot tell this apart
             // from a real record id of -1.
-            tmp_ret = -1;
+            result = -1;
         }
         else
         {
-            tmp_ret = ticket.GetRecordId();
+            result = ticket.GetRecordId();
         }
-        return tmp_ret;
+        return result;
     }
     /// <summary>
     /// Needs Region and Signature, which only the loading constructor fills in; on a licence built
@@ -382,21 +363,20 @@ public sealed partial class License
         record.SetWeight(RecordItem.TryLoad(5).GetRatio());
 
         record.SetPriority(staffID);
-        bool failed = !record.AdvancePhase();
-        bool tmp_ret;
-        if (failed)
+        bool result;
+        if (!record.AdvancePhase())
         {
             // res gets the process record id even when CheckLimit then fails, so a caller may see
             // a valid id together with a false result.
             res = -1;
-            tmp_ret = false;
+            result = false;
         }
         else
         {
             res = record.GetRecordId();
-            tmp_ret = Signature().CheckLimit(staffID, record.GetRecordId());
+            result = Signature().CheckLimit(staffID, record.GetRecordId());
         }
-        return tmp_ret;
+        return result;
     }
     /// <summary>
     /// Renewal writes a completed process record first and only then saves the new licence; if that
@@ -421,8 +401,7 @@ public sealed partial class License
         record.SetWeight(RecordItem.TryLoad(2).GetRatio());
 
         record.SetPriority(staffID);
-        bool failed = !record.AdvancePhase();
-        if (failed)
+        if (!record.AdvancePhase())
         {
             ret = null;
         }
@@ -439,8 +418,7 @@ public sealed partial class License
 
             // GetMaxLevel is read as a number of whole years; for example 3 on 10 March gives an
             // expiry of 10 March three years later, at the same time of day.
-            int years = Policy.GetMaxLevel();
-            renewed.SetExpires(DateTime.Now.AddYears(years));
+            renewed.SetExpires(DateTime.Now.AddYears(Policy.GetMaxLevel()));
 
             // The payment reference is stored as the holder of the renewed licence, in place of
             // the old holder.
@@ -454,8 +432,7 @@ public sealed partial class License
 
             // The staff id is stored in the Attempts field of the new licence.
             renewed.SetAttempts(staffID);
-            bool notSaved = !renewed.Save();
-            if (notSaved)
+            if (!renewed.Save())
             {
                 ret = null;
             }
@@ -482,8 +459,7 @@ public sealed partial class License
 
         record.SetCreatedOn(DateTime.Now);
 
-        int tmp = kind == LicenseKind.Upgraded ? 4 : 3;
-        record.SetCategoryCode(tmp);
+        record.SetCategoryCode(kind == LicenseKind.Upgraded ? 4 : 3);
 
         record.SetStatus(ProcessRecord.PageStatus.Closed);
 
@@ -495,47 +471,42 @@ public sealed partial class License
 
         record.SetPriority(staffID);
 
-        License tmp_ret;
-        bool failed = !record.AdvancePhase();
         License result;
-        if (failed)
+        if (!record.AdvancePhase())
         {
             result = null;
         }
         else
         {
-            tmp_ret = new License();
+            License upgraded = new License();
 
-            tmp_ret.SetDuration(record.GetRecordId());
+            upgraded.SetDuration(record.GetRecordId());
 
-            tmp_ret.SetRegionId(RegionId());
-            tmp_ret.SetTierId(TierId());
-            tmp_ret.SetIssued(DateTime.Now);
+            upgraded.SetRegionId(RegionId());
+            upgraded.SetTierId(TierId());
+            upgraded.SetIssued(DateTime.Now);
 
             // Unlike Renew, an upgrade keeps the current holder and expiry date and resets the
             // score to zero.
-            tmp_ret.SetExpires(Expires());
-            tmp_ret.SetHolder(Holder());
-            tmp_ret.SetScore(0.0F);
+            upgraded.SetExpires(Expires());
+            upgraded.SetHolder(Holder());
+            upgraded.SetScore(0.0F);
 
-            tmp_ret.SetActive(true);
+            upgraded.SetActive(true);
 
-            tmp_ret.SetKind(kind);
+            upgraded.SetKind(kind);
 
-            tmp_ret.SetAttempts(staffID);
+            upgraded.SetAttempts(staffID);
 
-            bool notSaved = !tmp_ret.Save();
-            License ret;
-            if (notSaved)
+            if (!upgraded.Save())
             {
-                ret = null;
+                result = null;
             }
             else
             {
                 Refresh();
-                ret = tmp_ret;
+                result = upgraded;
             }
-            result = ret;
         }
         return result;
     }

@@ -209,8 +209,7 @@ public sealed class LicenseStore
     {
         try
         {
-            bool noSource = !EventLog.SourceExists(AppConfig.EventSourceName);
-            if (noSource)
+            if (!EventLog.SourceExists(AppConfig.EventSourceName))
             {
                 EventLog.CreateEventSource(AppConfig.EventSourceName, ResourceStrings.lz(1103522613));
             }

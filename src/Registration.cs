@@ -88,13 +88,11 @@ public sealed partial class Registration
         SetNumber(RecordDataAccess.InsertAndGetId(Group(), Title(), Description(), IsEnabled()));
         // The data layer returns -1 when the insert fails; the number then stays -1 and Stage
         // stays New.
-        bool ret = this.Number() != -1;
-        return ret;
+        return Number() != -1;
     }
     private bool Update()
     {
-        bool ret = RecordDataAccess.UpdateRecord(this.Number(), Group(), Title(), Description(), IsEnabled());
-        return ret;
+        return RecordDataAccess.UpdateRecord(Number(), Group(), Title(), Description(), IsEnabled());
     }
     public static Registration LoadByNumber(int number)
     {
@@ -156,58 +154,49 @@ public sealed partial class Registration
     }
     public bool Advance()
     {
-        RegistrationStage current;
-        var assignTmp = this.Stage;
-        current = assignTmp;
-        bool tmp_ret;
+        bool result;
         // Same state rules as License.Save: insert once, then update; any other stage returns
         // false.
-        switch (current)
+        switch (Stage)
         {
             case RegistrationStage.New:
-                bool tmp_0 = Insert();
-                if (tmp_0)
+                if (Insert())
                 {
                     Stage = RegistrationStage.Saved;
-                    tmp_ret = true;
+                    result = true;
                 }
                 else
                 {
-                    tmp_ret = false;
+                    result = false;
                 }
                 break;
             case RegistrationStage.Saved:
-                tmp_ret = Update();
+                result = Update();
                 break;
             default:
-                tmp_ret = false;
+                result = false;
                 break;
         }
-        return tmp_ret;
+        return result;
     }
     public static DataTable ListAll()
     {
-        DataTable ret = RecordDataAccess.GetAllRecords();
-        return ret;
+        return RecordDataAccess.GetAllRecords();
     }
     public static bool DeleteByNumber(int number)
     {
-        bool ret = RecordDataAccess.DeleteById(number);
-        return ret;
+        return RecordDataAccess.DeleteById(number);
     }
     public static bool HasGroup(int group)
     {
-        bool ret = RecordDataAccess.ContainsId(group);
-        return ret;
+        return RecordDataAccess.ContainsId(group);
     }
     public static bool ExistsByTitle(string title)
     {
-        bool ret = RecordDataAccess.ContainsName(title);
-        return ret;
+        return RecordDataAccess.ContainsName(title);
     }
     public static bool Exists(int group)
     {
-        bool ret = RecordDataAccess.ContainsIdLogged(group);
-        return ret;
+        return RecordDataAccess.ContainsIdLogged(group);
     }
 }
