@@ -93,8 +93,7 @@ public sealed class Member
         // A -1 result from the insert keeps the object in EmptyObject, so Advance can retry the
         // insert.
         SetAccountId(RecordRepository.InsertRecordId(GetGroupId(), IsVerified(), GetLabel(), GetBalance()));
-        bool bResult = !(GetAccountId() == -1);
-        return bResult;
+        return GetAccountId() != -1;
     }
 
     /// <summary>
@@ -103,8 +102,7 @@ public sealed class Member
     /// <returns>true, pokud se úprava povedla, jinak false</returns>
     private bool Update()
     {
-        bool bResult = RecordRepository.ModifyRecord(GetAccountId(), GetGroupId(), IsVerified(), GetLabel(), GetBalance());
-        return bResult;
+        return RecordRepository.ModifyRecord(GetAccountId(), GetGroupId(), IsVerified(), GetLabel(), GetBalance());
     }
 
     /// <summary>
@@ -122,9 +120,7 @@ public sealed class Member
 
         int _iTrackingID_Road = -1; 
 
-        Boolean _bPoslednySZevidovanZaznam =
-            RecordRepository.ReadRecord(_TruckID, ref _iLocationInQueueID, ref _bEntered, ref _sGuid , ref  _iTrackingID_Road);
-        if (_bPoslednySZevidovanZaznam)
+        if (RecordRepository.ReadRecord(_TruckID, ref _iLocationInQueueID, ref _bEntered, ref _sGuid , ref  _iTrackingID_Road))
         {
             // The requested ID is reused as the record ID, putting the loaded object in update
             // mode.
@@ -151,9 +147,7 @@ public sealed class Member
 
         int _iTrackingID_Road = -1;
 
-        Boolean _bPoslednySZevidovanZaznam =
-            RecordRepository.ReadRecordByKeys(iKey1, iKey2, (int)eKind, ref _iID, ref _iLocationInQueueID, ref _bEntered, ref _sGuid, ref _iTrackingID_Road);
-        if (_bPoslednySZevidovanZaznam)
+        if (RecordRepository.ReadRecordByKeys(iKey1, iKey2, (int)eKind, ref _iID, ref _iLocationInQueueID, ref _bEntered, ref _sGuid, ref _iTrackingID_Road))
         {
             _zaznam = new Member(_iID, _iLocationInQueueID, _bEntered, _sGuid, _iTrackingID_Road);
         }
@@ -165,8 +159,7 @@ public sealed class Member
 
     public static DataTable LoadAll()
     {
-        DataTable toto = RecordRepository.LoadAllRecords();
-        return toto;
+        return RecordRepository.LoadAllRecords();
     }
 
     /// <summary>
@@ -200,14 +193,12 @@ public sealed class Member
 
     public static byte GetTypeCode(int _iID)
     {
-        byte bCode = RecordRepository.GetStatusCode(_iID);
-        return bCode;
+        return RecordRepository.GetStatusCode(_iID);
     }
 
     public static bool HasCodeThree(int _iID)
     {
         // True only when the stored code equals exactly 3; any other byte gives false.
-        bool bResult = GetTypeCode(_iID) == 3;
-        return bResult;
+        return GetTypeCode(_iID) == 3;
     }
 }

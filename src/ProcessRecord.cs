@@ -117,9 +117,7 @@ public class ProcessRecord
 
     public string GetPageCodeText()
     {
-        var result = Formatter.ForCode(GetPageCode()).Format();
-
-        return result;
+        return Formatter.ForCode(GetPageCode()).Format();
     }
 
     public void SetCreatedOn(DateTime value)
@@ -210,17 +208,13 @@ public class ProcessRecord
         // The repository returns -1 on failure, which replaces any earlier id.
         SetRecordId(RecordRepository2.InsertRecord(GetPageCode(), GetCreatedOn(), GetCategoryCode(), (byte)GetStatus(), GetModifiedOn(), GetWeight(), GetPriority()));
 
-        var success = GetRecordId() != -1;
-
-        return success;
+        return GetRecordId() != -1;
     }
 
     private bool Update()
     {
         // Status goes to the database as a byte, so PageStatus values must stay within 0..255.
-        var success = RecordRepository2.UpdateRecord(GetRecordId(), GetPageCode(), GetCreatedOn(), GetCategoryCode(), (byte)GetStatus(), GetModifiedOn(), GetWeight(), GetPriority());
-
-        return success;
+        return RecordRepository2.UpdateRecord(GetRecordId(), GetPageCode(), GetCreatedOn(), GetCategoryCode(), (byte)GetStatus(), GetModifiedOn(), GetWeight(), GetPriority());
     }
 
     /// <summary>
@@ -258,16 +252,12 @@ public class ProcessRecord
 
     public bool CheckRuleTwo()
     {
-        var result = RecordRepository2.InsertTimestamped(GetRecordId(), (short)2);
-
-        return result;
+        return RecordRepository2.InsertTimestamped(GetRecordId(), 2);
     }
 
     public bool CheckRuleThree()
     {
-        var result = RecordRepository2.InsertTimestamped(GetRecordId(), (short)3);
-
-        return result;
+        return RecordRepository2.InsertTimestamped(GetRecordId(), 3);
     }
 
     /// <summary>
@@ -312,50 +302,36 @@ public class ProcessRecord
     /// </summary>
     public bool IsValid()
     {
-        var result = RecordRepository2.DeleteRecord(GetRecordId());
-
-        return result;
+        return RecordRepository2.DeleteRecord(GetRecordId());
     }
 
     public static bool IsKnownRecord(int id)
     {
-        var result = RecordRepository2.RecordExists(id);
-
-        return result;
+        return RecordRepository2.RecordExists(id);
     }
 
     public static bool CheckCombination(int pageCode, int code)
     {
-        var result = RecordRepository2.PairExists(pageCode, code);
-
-        return result;
+        return RecordRepository2.PairExists(pageCode, code);
     }
 
     public bool MatchesCategory(int code)
     {
-        var result = CheckCombination(GetPageCode(), code);
-
-        return result;
+        return CheckCombination(GetPageCode(), code);
     }
 
     public static int ComputeAdjusted(int pageCode, PageKind kind)
     {
-        var result = RecordRepository2.FindPairId(pageCode, (int)kind);
-
-        return result;
+        return RecordRepository2.FindPairId(pageCode, (int)kind);
     }
 
     public static int ComputeWithOffset(int pageCode, PageKind kind, int offset)
     {
-        var result = RecordRepository2.LookupId(pageCode, (int)kind, offset);
-
-        return result;
+        return RecordRepository2.LookupId(pageCode, (int)kind, offset);
     }
 
     public int GetAdjusted(PageKind kind)
     {
-        var result = ComputeAdjusted(GetPageCode(), kind);
-
-        return result;
+        return ComputeAdjusted(GetPageCode(), kind);
     }
 }

@@ -173,8 +173,7 @@ public sealed class Product
         bool enabled = false;
         int limit = -1;
         bool found = SqlDataAccess.TryGetRecord(code, ref category, ref amount, ref timestamp, ref ratio, ref level, ref enabled, ref limit);
-        Product result = found ? new Product(code, (Catalog.CategoryKind)category, amount, timestamp, ratio, level, enabled, limit) : null;
-        return result;
+        return found ? new Product(code, (Catalog.CategoryKind)category, amount, timestamp, ratio, level, enabled, limit) : null;
     }
 
     /// <summary>
@@ -190,8 +189,7 @@ public sealed class Product
         bool enabled = false;
         int limit = -1;
         bool found = SqlDataAccess.TryGetRecordByCode(amount, (int)category, ref code, ref timestamp, ref ratio, ref level, ref enabled, ref limit);
-        Product result = found ? new Product(code, category, amount, timestamp, ratio, level, enabled, limit) : null;
-        return result;
+        return found ? new Product(code, category, amount, timestamp, ratio, level, enabled, limit) : null;
     }
 
     public static DataTable GetAllRows()
@@ -205,14 +203,12 @@ public sealed class Product
     /// </summary>
     public DataTable GetRowsByCategory(Catalog.CategoryKind category)
     {
-        DataTable table = SqlDataAccess.LoadFiltered(GetAmount(), (int)category);
-        return table;
+        return SqlDataAccess.LoadFiltered(GetAmount(), (int)category);
     }
 
     public static DataTable GetRowsByCodeAndCategory(int amount, Catalog.CategoryKind category)
     {
-        DataTable table = SqlDataAccess.LoadFiltered(amount, (int)category);
-        return table;
+        return SqlDataAccess.LoadFiltered(amount, (int)category);
     }
 
     /// <summary>

@@ -102,8 +102,7 @@ public sealed class Record2
         int rank = -1;
         DateTime createdAt = DateTime.Now;
         bool found = ReportDataAccess.TryGetReportById(key, ref groupId, ref rank, ref createdAt);
-        Record2 result = found ? new Record2(key, groupId, rank, createdAt) : null;
-        return result;
+        return found ? new Record2(key, groupId, rank, createdAt) : null;
     }
 
     public static Record2 FindByGroup(int groupId)
@@ -112,8 +111,7 @@ public sealed class Record2
         int rank = -1;
         DateTime createdAt = DateTime.Now;
         bool found = ReportDataAccess.TryGetReportByCode(groupId, ref key, ref rank, ref createdAt);
-        Record2 result = found ? new Record2(key, groupId, rank, createdAt) : null;
-        return result;
+        return found ? new Record2(key, groupId, rank, createdAt) : null;
     }
 
     public static DataTable GetAllEntries()
@@ -145,13 +143,11 @@ public sealed class Record2
 
     public static DataTable GetListByKey(int key)
     {
-        DataTable table = License.LoadRecordsFor(key);
-        return table;
+        return License.LoadRecordsFor(key);
     }
 
     public static DataTable GetListByGroup(int groupId)
     {
-        DataTable table = TableQueries.LoadTable(groupId);
-        return table;
+        return TableQueries.LoadTable(groupId);
     }
 }

@@ -150,8 +150,7 @@ public sealed class Ticket
         // The returned ID replaces the -1 placeholder; -1 from the insert keeps the object
         // unsaved.
         SetRecordId(DataAccess.InsertRecord(GetOwnerId(), GetCreatedAt(), GetAmount(), GetRank()));
-        bool bResult = !(GetRecordId() == -1);
-        return bResult;
+        return GetRecordId() != -1;
     }
 
     /// <summary>
@@ -162,8 +161,7 @@ public sealed class Ticket
     {
         // Only owner, time, weight and rank are written here; validity, pairing and zone are not
         // part of the update.
-        bool bResult = DataAccess.UpdateRecord(GetRecordId(), GetOwnerId(), GetCreatedAt(), GetAmount(), GetRank());
-        return bResult;
+        return DataAccess.UpdateRecord(GetRecordId(), GetOwnerId(), GetCreatedAt(), GetAmount(), GetRank());
     }
 
     /// <summary>
@@ -186,8 +184,7 @@ public sealed class Ticket
 
         // The locals above act as defaults if the lookup fails, but the object is only built when
         // it succeeds.
-        Boolean _bPoslednySZevidovanZaznam =  DataAccess.LoadRecord(_attendanceID, ref _iTruckLoadID, ref _dtDateTime, ref _fWeight, ref _iFirstLast ,ref _bValid, ref _dtFirstLastPair, ref _iFirstLastPairID , ref _iActivityZone );
-        if (_bPoslednySZevidovanZaznam) { 
+        if (DataAccess.LoadRecord(_attendanceID, ref _iTruckLoadID, ref _dtDateTime, ref _fWeight, ref _iFirstLast ,ref _bValid, ref _dtFirstLastPair, ref _iFirstLastPairID , ref _iActivityZone )) { 
         // The looked-up ID becomes the record ID, so the result is in All_except_PK state.
         _zaznam = new Ticket(_attendanceID, _iTruckLoadID, _dtDateTime, _fWeight, _iFirstLast, _bValid, _dtFirstLastPair, _iFirstLastPairID, _iActivityZone);
         }
@@ -200,8 +197,7 @@ public sealed class Ticket
 
     public static DataTable LoadAll()
     {
-        DataTable toto = DataAccess.ListAll();
-        return toto;
+        return DataAccess.ListAll();
     }
 
     public static Ticket LoadByOwner(int _iTruckLoadID)
@@ -221,8 +217,7 @@ public sealed class Ticket
 
         // Same pattern as Load, but the record ID comes back from the database and the owner ID is
         // the input.
-        Boolean _bPoslednySZevidovanZaznam = DataAccess.LoadRecordByCode(_iTruckLoadID, ref _iID, ref _dtDateTime, ref _fWeight, ref _iFirstLast, ref _bValid, ref _dtFirstLastPair, ref _iFirstLastPairID, ref _iActivityZone);
-        if (_bPoslednySZevidovanZaznam)
+        if (DataAccess.LoadRecordByCode(_iTruckLoadID, ref _iID, ref _dtDateTime, ref _fWeight, ref _iFirstLast, ref _bValid, ref _dtFirstLastPair, ref _iFirstLastPairID, ref _iActivityZone))
         {
             _zaznam = new Ticket(_iID, _iTruckLoadID, _dtDateTime, _fWeight, _iFirstLast, _bValid, _dtFirstLastPair, _iFirstLastPairID, _iActivityZone);
         }
@@ -263,8 +258,7 @@ public sealed class Ticket
 
     public static bool Exists(int _iID)
     {
-        bool bResult = DataAccess.RecordExists(_iID);
-        return bResult;
+        return DataAccess.RecordExists(_iID);
     }
 
     /// <summary>
@@ -272,7 +266,6 @@ public sealed class Ticket
     /// </summary>
     public bool CheckLimit(int iFirst, int iSecond)
     {
-        bool bResult = DataAccess.UpdateStatus(GetRecordId(), iFirst, iSecond);
-        return bResult;
+        return DataAccess.UpdateStatus(GetRecordId(), iFirst, iSecond);
     }
 }
