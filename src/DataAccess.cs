@@ -15,7 +15,7 @@ public sealed class DataAccess
     /// Returns false both when no row is found and after a database error; in the second case the
     /// error is also logged and shown on screen first.
     /// </summary>
-    public static bool LoadRecord(int id, ref int ownerId, ref DateTime createdAt, ref float amount, ref int rank, ref bool active, ref DateTime expiresAt, ref int retryCount, ref int priority)
+    public static bool LoadRecord(int id, ref int ownerId, ref DateTime createdAt, ref float amount, ref int rank, ref bool active, ref DateTime pairedAt, ref int pairId, ref int activityZone)
     {
         bool ret = false;
         // Opened inside the try block, so a failed connection is reported like any other
@@ -44,29 +44,29 @@ public sealed class DataAccess
                             // compares later than any real one.
                             if (dr[ResourceStrings.lz(1103521108)] == DBNull.Value)
                             {
-                                expiresAt = DateTime.MaxValue;
+                                pairedAt = DateTime.MaxValue;
                             }
                             else
                             {
-                                expiresAt = (DateTime)dr[ResourceStrings.lz(1103521108)];
+                                pairedAt = (DateTime)dr[ResourceStrings.lz(1103521108)];
                             }
                             if (dr[ResourceStrings.lz(1103521090)] == DBNull.Value)
                             {
                                 // A NULL column becomes -1, the same marker the rest of the code
                                 // uses for no id.
-                                retryCount = -1;
+                                pairId = -1;
                             }
                             else
                             {
-                                retryCount = (int)dr[ResourceStrings.lz(1103521090)];
+                                pairId = (int)dr[ResourceStrings.lz(1103521090)];
                             }
                             if (dr[ResourceStrings.lz(1103521147)] == DBNull.Value)
                             {
-                                priority = -1;
+                                activityZone = -1;
                             }
                             else
                             {
-                                priority = (int)dr[ResourceStrings.lz(1103521147)];
+                                activityZone = (int)dr[ResourceStrings.lz(1103521147)];
                             }
                         }
                         else
@@ -100,7 +100,7 @@ public sealed class DataAccess
     /// Same as LoadRecord, but searches by code through a different query and reads the first id
     /// from another column.
     /// </summary>
-    public static bool LoadRecordByCode(int ownerId, ref int id, ref DateTime createdAt, ref float amount, ref int rank, ref bool active, ref DateTime expiresAt, ref int retryCount, ref int priority)
+    public static bool LoadRecordByCode(int ownerId, ref int id, ref DateTime createdAt, ref float amount, ref int rank, ref bool active, ref DateTime pairedAt, ref int pairId, ref int activityZone)
     {
         bool ret = false;
         using (SqlConnection cnn = new SqlConnection(AppConfig.ConnectionString))
@@ -123,27 +123,27 @@ public sealed class DataAccess
                             active = (bool)dr[ResourceStrings.lz(1103521189)];
                             if (dr[ResourceStrings.lz(1103521108)] == DBNull.Value)
                             {
-                                expiresAt = DateTime.MaxValue;
+                                pairedAt = DateTime.MaxValue;
                             }
                             else
                             {
-                                expiresAt = (DateTime)dr[ResourceStrings.lz(1103521108)];
+                                pairedAt = (DateTime)dr[ResourceStrings.lz(1103521108)];
                             }
                             if (dr[ResourceStrings.lz(1103521090)] == DBNull.Value)
                             {
-                                retryCount = -1;
+                                pairId = -1;
                             }
                             else
                             {
-                                retryCount = (int)dr[ResourceStrings.lz(1103521090)];
+                                pairId = (int)dr[ResourceStrings.lz(1103521090)];
                             }
                             if (dr[ResourceStrings.lz(1103521147)] == DBNull.Value)
                             {
-                                priority = -1;
+                                activityZone = -1;
                             }
                             else
                             {
-                                priority = (int)dr[ResourceStrings.lz(1103521147)];
+                                activityZone = (int)dr[ResourceStrings.lz(1103521147)];
                             }
                         }
                         else

@@ -26,11 +26,11 @@ public sealed class Member
     public Member()
     {
         SetAccountId(-1);
-        SetGroupId(-1);
-        SetVerified(false);
-        SetLabel(string.Empty);
-        // -1 balance and an empty label mark unset values until the object is filled or saved.
-        SetBalance(-1);
+        SetLocationId(-1);
+        SetEntered(false);
+        SetGuid(string.Empty);
+        // -1 tracking id and an empty GUID mark unset values until the object is filled or saved.
+        SetTrackingId(-1);
 
         state = MemberState.EmptyObject;
     } // Member
@@ -46,13 +46,13 @@ public sealed class Member
     public Member(int _iID, int _iLocationInQueueID, bool _bEntered, string _sGuid, int TrackingID)
     {
         SetAccountId(_iID);
-        SetGroupId(_iLocationInQueueID);
-        // The Product object is resolved from the same group ID, so both always describe one queue
+        SetLocationId(_iLocationInQueueID);
+        // The Product object is resolved from the same location ID, so both always describe one queue
         // location when built here; the empty constructor leaves it null.
-        SetKind(Product.FindById(_iLocationInQueueID));
-        SetVerified(_bEntered);
-        SetLabel(_sGuid);
-        SetBalance(TrackingID);
+        SetLocation(Product.FindById(_iLocationInQueueID));
+        SetEntered(_bEntered);
+        SetGuid(_sGuid);
+        SetTrackingId(TrackingID);
 
         state = MemberState.All_except_PK;
     } // Member ()
@@ -66,23 +66,23 @@ public sealed class Member
     /// <summary>
     /// IdDatabze of Location in queue 
     /// </summary>
-    public void SetGroupId(int value) { _iLocatioInQueueID = value; }
-    public int GetGroupId() { return _iLocatioInQueueID; }
+    public void SetLocationId(int value) { _iLocatioInQueueID = value; }
+    public int GetLocationId() { return _iLocatioInQueueID; }
 
-    public void SetKind(Product value) { locatioInQueue = value; }
-    public Product GetKind() { return locatioInQueue; }
+    public void SetLocation(Product value) { locatioInQueue = value; }
+    public Product GetLocation() { return locatioInQueue; }
 
-    public void SetVerified(Boolean value) { _bEntered = value; }
-    public Boolean IsVerified() { return _bEntered; }
+    public void SetEntered(Boolean value) { _bEntered = value; }
+    public Boolean IsEntered() { return _bEntered; }
 
     /// <summary>
     /// GUID for tracking Trucks without password
     /// </summary>
-    public void SetLabel(string value) { _sGuid = value; }
-    public string GetLabel() { return _sGuid; }
+    public void SetGuid(string value) { _sGuid = value; }
+    public string GetGuid() { return _sGuid; }
 
-    public void SetBalance(int value) { _trackingIdRoad = value; }
-    public int GetBalance() { return _trackingIdRoad; }
+    public void SetTrackingId(int value) { _trackingIdRoad = value; }
+    public int GetTrackingId() { return _trackingIdRoad; }
 
     /// <summary>
     /// vloží nový záznam do databáze a převezme jeho ID
@@ -92,7 +92,7 @@ public sealed class Member
     {
         // A -1 result from the insert keeps the object in EmptyObject, so Advance can retry the
         // insert.
-        SetAccountId(RecordRepository.InsertRecordId(GetGroupId(), IsVerified(), GetLabel(), GetBalance()));
+        SetAccountId(RecordRepository.InsertRecordId(GetLocationId(), IsEntered(), GetGuid(), GetTrackingId()));
         return GetAccountId() != -1;
     }
 
@@ -102,7 +102,7 @@ public sealed class Member
     /// <returns>true, pokud se úprava povedla, jinak false</returns>
     private bool Update()
     {
-        return RecordRepository.ModifyRecord(GetAccountId(), GetGroupId(), IsVerified(), GetLabel(), GetBalance());
+        return RecordRepository.ModifyRecord(GetAccountId(), GetLocationId(), IsEntered(), GetGuid(), GetTrackingId());
     }
 
     /// <summary>

@@ -39,9 +39,9 @@ public sealed class Ticket
         SetRank(-1);
         SetActive(false);
         // DateTime.MaxValue marks "no paired weighing time" in a fresh object.
-        SetExpiresAt(DateTime.MaxValue);
-        SetRetryCount(0);
-        SetPriority(-1);
+        SetPairedAt(DateTime.MaxValue);
+        SetPairId(0);
+        SetActivityZone(-1);
 
         // Status and stage stay null in this constructor; only the full constructor resolves them
         // through Registration.
@@ -70,12 +70,12 @@ public sealed class Ticket
         // Must follow SetRank, because the status is looked up from the rank just stored.
         SetStatus(Registration.LoadByNumber(GetRank()));
         SetActive(_bValid);
-        SetExpiresAt(_dtFirstLastPair);
-        SetRetryCount(_iFirstLastPairID);
-        SetPriority(_iActivitityZone);
-        // Must follow SetRetryCount, since the stage is resolved from the paired record ID just
+        SetPairedAt(_dtFirstLastPair);
+        SetPairId(_iFirstLastPairID);
+        SetActivityZone(_iActivitityZone);
+        // Must follow SetPairId, since the stage is resolved from the paired record ID just
         // set.
-        SetStage(Registration.LoadByCode(GetRetryCount()));
+        SetStage(Registration.LoadByCode(GetPairId()));
 
         // Any object built with all values is treated as already stored, so Advance updates it by
         // ID rather than inserting.
@@ -125,21 +125,21 @@ public sealed class Ticket
     /// pokud jde o spárovaný záznam, jedná se o čas a datum
     /// že se spárovaný první nebo druhý vážení provedl
     /// </summary>
-    public void SetExpiresAt(DateTime value) { _dtFirstLastPair = value; }
-    public DateTime GetExpiresAt() { return _dtFirstLastPair; }
+    public void SetPairedAt(DateTime value) { _dtFirstLastPair = value; }
+    public DateTime GetPairedAt() { return _dtFirstLastPair; }
 
     /// <summary>
     /// pokud jde o spárovaný záznam, jedná se o ID 
     /// spárovaného záznamu o prvním/druhém vážení
     /// </summary>
-    public void SetRetryCount(int value) { _iFirstLastPairID = value; }
-    public int GetRetryCount() { return _iFirstLastPairID; }
+    public void SetPairId(int value) { _iFirstLastPairID = value; }
+    public int GetPairId() { return _iFirstLastPairID; }
 
     public void SetStage(Registration value) { _fnEnumFirstLastPair = value; }
     public Registration GetStage() { return _fnEnumFirstLastPair; }
 
-    public void SetPriority(int value) { _iActivitityZone = value; }
-    public int GetPriority() { return _iActivitityZone; }
+    public void SetActivityZone(int value) { _iActivitityZone = value; }
+    public int GetActivityZone() { return _iActivitityZone; }
 
     /// <summary>
     /// vloží nový záznam do databáze a převezme jeho ID
