@@ -10,7 +10,7 @@ public static class AppConfig
     /// <summary>
     /// Custom DateTime pattern: four-digit year, month, day, then 24-hour hour and minutes.
     /// </summary>
-    public static string FallbackName = "yyyy-MM-dd HH:mm";
+    public static string DateTimePattern = "yyyy-MM-dd HH:mm";
 
     // Truck-load SQL: Catalog (RecordStore) and RecordItem (AuditedRecordStore2) share the TruckLoad table
     public static string sSelectTruckLoadInfo = "SELECT cArrierName, PermisionLicence, fTarra FROM TruckLoad WHERE iTruckLoadID = @iTruckLoadID";
