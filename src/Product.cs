@@ -148,8 +148,8 @@ public sealed class Product
     private bool Insert()
     {
         // The category enum is stored as its int value, so reordering or renumbering the
-        // CategoryKind members changes what existing rows mean. The enabled flag is not passed on
-        // insert, only on update.
+        // CategoryKind members changes what existing rows mean. The insert takes no enabled flag, so
+        // Activate stores a set flag with an update after it.
         SetCode(SqlDataAccess.InsertRecord((int)GetCategory(), GetAmount(), GetTimestamp(), GetRatio(), GetLevel(), GetLimit()));
         return GetCode() != -1;
     }
@@ -223,7 +223,7 @@ public sealed class Product
                 if (Insert())
                 {
                     State = Product.ItemState.Saved;
-                    return true;
+                    return !IsEnabled() || Update();
                  }
                 return false;
             case Product.ItemState.Saved:
