@@ -82,18 +82,16 @@ public sealed partial class Catalog
     }
 
     // Private methods
-    private bool Exists()
+    private bool Update()
     {
         // The kind's integer value is the key the update targets.
-        bool exists = RecordStore.UpdateRecord((int)GetKind(), GetLabel(), GetCode(), GetWeight());
-        return exists;
+        return RecordStore.UpdateRecord((int)GetKind(), GetLabel(), GetCode(), GetWeight());
     }
     private bool Add()
     {
         // The id returned by the insert becomes the kind, cast without any range check.
         SetKind((CategoryKind)RecordStore.InsertRecord(GetLabel(), GetCode(), GetWeight()));
-        bool added = (int)GetKind() != -1;
-        return added;
+        return (int)GetKind() != -1;
     }
 
     // Static methods
@@ -131,7 +129,7 @@ public sealed partial class Catalog
                 }
                 return false;
             case ItemMode.Populated:
-                return Exists();
+                return Update();
         }
         return false;
     }
