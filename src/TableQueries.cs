@@ -113,7 +113,7 @@ public sealed partial class TableQueries : ProcessRecord
     }
 
     // Private methods
-    private bool ExistsInsertNew()
+    private bool Insert()
     {
         SetFirstNumber(AuditedRecordStore.InsertRecord(GetRecordId(), GetSecondNumber(), GetThirdNumber(), GetStartDate(), GetEndDate(), IsActive(), GetPriority()));
         // Insert reports failure as -1. On success the first number holds the new key, which later
@@ -121,7 +121,7 @@ public sealed partial class TableQueries : ProcessRecord
         bool exists = (GetFirstNumber() != -1) ? true : false;
         return exists;
     }
-    private bool Exists()
+    private bool Update()
     {
         bool exists = AuditedRecordStore.UpdateRecord(GetFirstNumber(), GetRecordId(), GetSecondNumber(), GetThirdNumber(), GetStartDate(), GetEndDate(), IsActive(), GetPriority());
         return exists;
@@ -175,15 +175,14 @@ public sealed partial class TableQueries : ProcessRecord
         switch (State)
         {
             case ItemState.New:
-                bool exists = ExistsInsertNew();
-                if (exists)
+                if (Insert())
                 {
                     State = ItemState.Populated;
                     return true;
                 }
                 return false;
             case ItemState.Populated:
-                return Exists();
+                return Update();
         }
         return false;
     }
