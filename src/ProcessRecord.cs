@@ -298,9 +298,10 @@ public class ProcessRecord
     }
 
     /// <summary>
-    /// Calls DeleteRecord for this record's id and returns its result.
+    /// Deletes the rows stored under this record's id, the marks that CheckRuleTwo and CheckRuleThree
+    /// write, and returns true when any were deleted.
     /// </summary>
-    public bool IsValid()
+    public bool DeleteRuleMarks()
     {
         return RecordRepository2.DeleteRecord(GetRecordId());
     }

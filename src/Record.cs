@@ -148,13 +148,13 @@ public sealed class Record : ProcessRecord
         return EntryRules.LoadAllRecords();
     }
 
-    public bool Validate()
+    public bool Delete()
     {
         if (!EntryRules.DeleteRecord(GetEntryId()))
         {
             return false;
         }
-        return IsValid();
+        return DeleteRuleMarks();
     }
 
     public bool HasFlag(Catalog.CategoryKind kind)

@@ -68,13 +68,13 @@ public sealed class ProcessRecordTests
         {
             ProcessRecord record = Saved(StandIn.NewCode(), 1, 0);
             Assert.False(ProcessRecord.IsKnownRecord(record.GetRecordId()));
-            Assert.False(record.IsValid());
+            Assert.False(record.DeleteRuleMarks());
             Assert.True(record.CheckRuleTwo());
             Assert.True(record.CheckRuleThree());
             Assert.True(ProcessRecord.IsKnownRecord(record.GetRecordId()));
-            Assert.True(record.IsValid());
+            Assert.True(record.DeleteRuleMarks());
             Assert.False(ProcessRecord.IsKnownRecord(record.GetRecordId()));
-            Assert.False(record.IsValid());
+            Assert.False(record.DeleteRuleMarks());
             Assert.NotNull(ProcessRecord.LoadRecord(record.GetRecordId()));
         });
     }

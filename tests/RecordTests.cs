@@ -73,16 +73,16 @@ public sealed class RecordTests
     }
 
     [Fact]
-    public void ValidateDeletesTheEntryAndItsRuleMarks()
+    public void DeleteRemovesTheEntryAndItsRuleMarks()
     {
         StandIn.WithoutErrorBoxes(() =>
         {
             Record entry = SavedEntry();
             Assert.True(entry.CheckRuleTwo());
-            Assert.True(entry.Validate());
+            Assert.True(entry.Delete());
             Assert.Null(Record.Load(entry.GetEntryId()));
             Assert.False(ProcessRecord.IsKnownRecord(entry.GetRecordId()));
-            Assert.False(entry.Validate());
+            Assert.False(entry.Delete());
             Assert.False(entry.Advance());
         });
     }
