@@ -180,7 +180,7 @@ public sealed class Product
     /// Looks up by the amount/category pair. The parameter named amount is the value matched
     /// against, not a code.
     /// </summary>
-    public static Product FindByCodeAndCategory(int amount, Catalog.CategoryKind category)
+    public static Product FindByAmountAndCategory(int amount, Catalog.CategoryKind category)
     {
        int code = -1;
         DateTime timestamp = DateTime.Now;
@@ -206,7 +206,7 @@ public sealed class Product
         return SqlDataAccess.LoadFiltered(GetAmount(), (int)category);
     }
 
-    public static DataTable GetRowsByCodeAndCategory(int amount, Catalog.CategoryKind category)
+    public static DataTable GetRowsByAmountAndCategory(int amount, Catalog.CategoryKind category)
     {
         return SqlDataAccess.LoadFiltered(amount, (int)category);
     }
