@@ -118,8 +118,7 @@ public sealed partial class TableQueries : ProcessRecord
         SetFirstNumber(AuditedRecordStore.InsertRecord(GetRecordId(), GetSecondNumber(), GetThirdNumber(), GetStartDate(), GetEndDate(), IsActive(), GetPriority()));
         // Insert reports failure as -1. On success the first number holds the new key, which later
         // updates use.
-        bool exists = (GetFirstNumber() != -1) ? true : false;
-        return exists;
+        return GetFirstNumber() != -1;
     }
     private bool Update()
     {
